@@ -248,7 +248,7 @@ namespace BLE.Sender
 			sendProtocolData (30060, bd);
 		}
 
-        public void AddMacroRequest(int macroID, string name, List<MacroItem> mis)
+        public void AddMacroRequest(int macroID, string name, List<ProjectInfo.MacroItem> mis)
 		{
 			int len = 38 + mis.Count * 12;
 			byte[] bd = new byte[len];
@@ -262,7 +262,7 @@ namespace BLE.Sender
 			index += 2;
 			for(int i=0; i< mis.Count; i++)
 			{
-                MacroItem sm = mis [i];
+                ProjectInfo.MacroItem sm = mis [i];
 				setDataFromInt(sm.codeID, 4, bd, index);
 				index += 4;
 				setDataFromInt(sm.type, 1, bd, index);

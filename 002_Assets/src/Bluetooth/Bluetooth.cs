@@ -91,7 +91,7 @@ public class Bluetooth : MonoBehaviour
             BLEScript.BLEItem ble = new BLEScript.BLEItem();
             ble.name = name;
             ble.uuid = uuid;
-            ble.bleState = BLEScript.BLEState.Connected;
+            ble.bleState = BLEScript.BLEState.BLEStateConnected;
             GetNewBle(ble);
         }
 
@@ -193,7 +193,7 @@ public class Bluetooth : MonoBehaviour
             nickName = info.name;
         }
 
-        bool bGreen = info.bleState == BLEScript.BLEState.Connected;
+        bool bGreen = info.bleState == BLEScript.BLEState.BLEStateConnected;
 
         NewObj.GetComponentInChildren<InputField>().text = nickName;
         NewObj.GetComponent<BLEBar>().uuid = info.uuid;

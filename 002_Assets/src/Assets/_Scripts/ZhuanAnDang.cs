@@ -10,7 +10,6 @@ using BLE.Sender;
 using Project;
 using JaltaVik;
 using Data.UserData;
-using Motion;
 using UnityEngine.Events;
 using ScreenShot;
 using CSV;
@@ -380,7 +379,7 @@ public class ZhuanAnDang : PublicNode
             Debug.Log ("接收完毕！！");
             BLEHandler.getInstance().setReceiveDataBackFunction (null);
             BLEHandler.getInstance().testReceiveDataBack = null;
-            changeAngleUnityType (ProjectInfo.UnitType.UnitType_Degree);
+            changeAngleUnityType (ProjectInfo.UnitType.UnitTypeDegree);
 
             pi.initDisplayServoIDs();
             pi.addAllActionsServos();
@@ -669,11 +668,11 @@ public class ZhuanAnDang : PublicNode
     {
         if (BLEHandler.getCurProjectInfo().IsAngleUnitDegree)
         {
-            changeAngleUnityType(ProjectInfo.UnitType.UnitType_Degree);
+            changeAngleUnityType(ProjectInfo.UnitType.UnitTypeDegree);
         }
         else
         {
-            changeAngleUnityType(ProjectInfo.UnitType.UnitType_Radian);
+            changeAngleUnityType(ProjectInfo.UnitType.UnitTypeADC);
         }
         setAllServosLock(false, null, true);
     }

@@ -27,11 +27,11 @@ public class PublicNode : MonoBehaviour
 
 		if (BLEHandler.getCurProjectInfo().IsAngleUnitDegree)
 		{
-			changeAngleUnityType(ProjectInfo.UnitType.Degree);
+			changeAngleUnityType(ProjectInfo.UnitType.UnitTypeDegree);
 		}
 		else
 		{
-			changeAngleUnityType(ProjectInfo.UnitType.Radian);
+			changeAngleUnityType(ProjectInfo.UnitType.UnitTypeADC);
 		}
 
 		Action<int> connectBack = delegate (int commond) 

@@ -7,7 +7,6 @@ using BLE.Sender;
 using CSV;
 using Data.UserData;
 using Project;
-using ScrollLoop;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

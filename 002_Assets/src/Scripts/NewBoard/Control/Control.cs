@@ -262,7 +262,7 @@ public class Control : MonoBehaviour
         // 确定3个选项设置
         BtnRockerSettingOk.onClick.AddListener(() =>
         {
-            if (EventClass.Confirm(isSave: true) == false)
+            if (EventClass.Confirm(ifSave: true) == false)
             {
                 Debug.Log("未选择事件");
                 return;
