@@ -71,6 +71,17 @@ public abstract class AppTest
         return BLEScript.byteToHexStr(f.ToArray());
     }
 
+    // The payload of a frame the app sent, after checking its header, command, length and checksum.
+    protected static byte[] Payload(string frame, int command)
+    {
+        byte[] b = BLEScript.strToHexByte(frame);
+        Assert.Equal(new byte[] { 0x13, 0x4C, 0x05, 0x1D }, b.Take(4));
+        Assert.Equal(command, b[4] + b[5] * 256);
+        Assert.Equal(b.Length - 9, b[6] + b[7] * 256);
+        Assert.Equal((byte)b.Take(b.Length - 1).Sum(x => x), b[b.Length - 1]);
+        return b.Skip(8).Take(b.Length - 9).ToArray();
+    }
+
     protected static void Receive(string hexFrame)
     {
         BLEScript.getInstance().readData(Uuid + "," + hexFrame);

@@ -303,7 +303,7 @@ namespace BLE.Receiver {
                             {
                                 // 写入原始 value 值 到 newServo.angle
                                 int val = newServo.angle;
-                                projectInfo.changeAngleUnityType(ProjectInfo.UnitType.UnitTypeDegree);
+                                projectInfo.changeAngleUnityType(ProjectInfo.UnitType.UnitTypeADC);
                                 newServo.angle = val;
                             }
                             newServo.angle = newServo.angle - 2048;
