@@ -24,6 +24,12 @@ public abstract class AppTest
 
     protected AppTest()
     {
+        Restart();
+    }
+
+    // The app quits and starts again on the same data.
+    protected void Restart()
+    {
         Host.Reset();
         foreach ((FieldInfo field, object value) in startValues) field.SetValue(null, value);
         Application.persistentDataPath = dataFolder;
