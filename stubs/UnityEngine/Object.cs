@@ -173,7 +173,7 @@ namespace UnityEngine
         {
             foreach (Transform child in transform.children.ToArray()) child.gameObject.DestroyTree();
             foreach (Component c in components.ToArray()) c.DestroyComponent();
-            transform.SetParent(null);
+            transform.Link(null);
             scene.Remove(this);
             destroyed = true;
         }
@@ -191,7 +191,7 @@ namespace UnityEngine
                 copy.Attach(cc);
             }
             foreach (Transform child in transform.children) child.gameObject.Clone(copy.transform);
-            t.SetParent(parent);
+            t.Link(parent);
             if (parent == null && copy.activeInHierarchy) copy.AwakeTree();
             return copy;
         }

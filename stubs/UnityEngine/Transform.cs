@@ -24,11 +24,16 @@ namespace UnityEngine
         {
             Vector3 pos = position;
             Quaternion rot = rotation;
+            Link(p);
+            position = pos;
+            rotation = rot;
+        }
+
+        internal void Link(Transform p)
+        {
             if (parentTransform != null) parentTransform.children.Remove(this);
             parentTransform = p;
             if (p != null) p.children.Add(this);
-            position = pos;
-            rotation = rot;
         }
 
         public void DetachChildren()
