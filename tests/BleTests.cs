@@ -55,8 +55,12 @@ public class BleTests : AppTest
         Assert.Equal("20", Calls("_SetSendDataLengthEnd")[0][0]);
         Assert.Equal(2, connected.Count);
 
+        ProjectInfo pi = new ProjectInfo();
+        BLEHandler.setCurProjectInfo(pi);
+        pi.onLineServoIDs.Add(0x11);
         ble.SendMessage("connectBack", Uuid + ",0");
         Assert.Null(ble.getConnectedBLEItem());
+        Assert.Empty(pi.onLineServoIDs);
         Assert.Equal(Uuid + " FASHION-ROBOT False", connected.Last());
         Assert.Single(Calls("_Scan"));
     }

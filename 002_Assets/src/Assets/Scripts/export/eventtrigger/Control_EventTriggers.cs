@@ -148,7 +148,7 @@ public class Control_EventTriggers : MonoBehaviour {
             entry.callback.AddListener(delegate(BaseEventData arg0) {
                 if(ctrl.EditMode || ctrl.DeleteMode)
                     return;
-                StartCoroutine("BeginLongPressCheck");
+                StartCoroutine(BeginLongPressCheck(curEvent));
             });
             entry.eventID = EventTriggerType.PointerDown;
             trigger.triggers.Add(entry);
