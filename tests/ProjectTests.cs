@@ -26,10 +26,11 @@ public class ProjectTests : AppTest
         pi.servos.Add(new ProjectInfo.ServoInfo { servoID = 0x12, name = "Arm", angleCorrection = -4, angleSet = 30, posX = 1.25f, posY = -2, posZ = 3,
             rotationX = 90, rotationZ = 180, ParentInUnity = "Body", unitType = ProjectInfo.UnitType.UnitTypeADC });
         pi.displayServoIDs.Add(0x12);
-        pi.actionsList.Add(new ProjectInfo.ActionInfo { actionID = 11, name = "Wave", moves = new List<ProjectInfo.ServoMove> { new ProjectInfo.ServoMove { servoID = 0x12, angle = -20, useTime = 700 } } });
-        pi.macroList.Add(new ProjectInfo.MacroInfo { macroID = 13, name = "Step", items = new List<ProjectInfo.MacroItem> { new ProjectInfo.MacroItem { codeID = 200, type = 1 } } });
-        pi.macroList.Add(new ProjectInfo.MacroInfo { macroID = 12, name = "Dance", Reserved = 0, items = new List<ProjectInfo.MacroItem> {
-            new ProjectInfo.MacroItem { codeID = 11, type = 0, scale = 80 }, new ProjectInfo.MacroItem { codeID = 13, type = 2, count = 3 } } });
+        pi.actionsList.Add(Action(11, (0x12, -20, 700)));
+        pi.actionsList[0].name = "Wave";
+        pi.macroList.Add(Macro(13, (200, 1, 100, 1)));
+        pi.macroList.Add(Macro(12, (11, 0, 80, 1), (13, 2, 100, 3)));
+        pi.macroList[1].Reserved = 0;
         ProjectInfo.JoystickButton up = pi.getJoystickButtonByButtonID(4096);
         (pi.joystickList[0].name, up.name, up.pressDownID, up.pressLongID, up.Uninterruptible) = ("Pad", "Up", 12, 13, 0);
         (pi.rocker.mRockerID, pi.rocker.mRockerName) = (99, "Rocker");
@@ -50,7 +51,7 @@ public class ProjectTests : AppTest
         ProjectInfo.ServoMove m = Assert.Single(back.findActionByActionID(11).moves);
         Assert.Equal(("Wave", 0x12, -20, 700), (back.findActionByActionID(11).name, m.servoID, m.angle, m.useTime));
         ProjectInfo.MacroInfo dance = back.findMacroByMacroID(12);
-        Assert.Equal(("Dance", 0), (dance.name, dance.Reserved));
+        Assert.Equal(("M12", 0), (dance.name, dance.Reserved));
         Assert.Equal(new[] { (11, 0, 80, 1), (13, 2, 100, 3) }, dance.items.Select(i => (i.codeID, i.type, i.scale, i.count)));
         Assert.Equal(new ArrayList { 12 }, back.findMacroByMacroID(13).parents);
         ProjectInfo.JoystickButton bup = back.getJoystickButtonByButtonID(4096);
@@ -106,16 +107,6 @@ public class ProjectTests : AppTest
 
 public class ProjectRuleTests : AppTest
 {
-    static ProjectInfo.ActionInfo Action(int id, params (int servo, int angle, int time)[] moves)
-    {
-        return new ProjectInfo.ActionInfo { actionID = id, moves = moves.Select(m => new ProjectInfo.ServoMove { servoID = m.servo, angle = m.angle, useTime = m.time }).ToList() };
-    }
-
-    static ProjectInfo.MacroInfo Macro(int id, params (int code, int type, int scale, int count)[] items)
-    {
-        return new ProjectInfo.MacroInfo { macroID = id, name = "M" + id, items = items.Select(i => new ProjectInfo.MacroItem { codeID = i.code, type = i.type, scale = i.scale, count = i.count }).ToList() };
-    }
-
     [Fact]
     public void NewServosGetDefaultPositionsByLineAndIndex()
     {

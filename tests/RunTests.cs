@@ -19,16 +19,10 @@ public class RunTests : AppTest
         BLEHandler.setCurProjectInfo(pi);
         pi.createNewServo(0x11).angleCorrection = 10;
         pi.createNewServo(0x12);
-        pi.actionsList.Add(new ProjectInfo.ActionInfo { actionID = 1, name = "Reach", moves = new List<ProjectInfo.ServoMove> {
-            new ProjectInfo.ServoMove { servoID = 0x11, angle = 90, useTime = 1000 }, new ProjectInfo.ServoMove { servoID = 0x12, angle = -40, useTime = 500 } } });
-        pi.actionsList.Add(new ProjectInfo.ActionInfo { actionID = 2, name = "Back", moves = new List<ProjectInfo.ServoMove> {
-            new ProjectInfo.ServoMove { servoID = 0x11, angle = 0, useTime = 200 } } });
-        ProjectInfo.MacroInfo child = ProjectInfo.createNewMacroInfo("Child");
-        child.items.Add(new ProjectInfo.MacroItem { codeID = 2, type = 0 });
-        ProjectInfo.MacroInfo mi = ProjectInfo.createNewMacroInfo("Main");
-        mi.items.Add(new ProjectInfo.MacroItem { codeID = 1, type = 0 });
-        mi.items.Add(new ProjectInfo.MacroItem { codeID = 300, type = 1 });
-        mi.items.Add(new ProjectInfo.MacroItem { codeID = child.macroID, type = 2, count = 2 });
+        pi.actionsList.Add(Action(1, (0x11, 90, 1000), (0x12, -40, 500)));
+        pi.actionsList.Add(Action(2, (0x11, 0, 200)));
+        ProjectInfo.MacroInfo child = Macro(20, (2, 0, 100, 1));
+        ProjectInfo.MacroInfo mi = Macro(21, (1, 0, 100, 1), (300, 1, 100, 1), (20, 2, 100, 2));
         pi.macroList.Add(child);
         pi.macroList.Add(mi);
         return mi;
@@ -204,7 +198,7 @@ public class LockTests : AppTest
         PublicNode node = Setup(true);
         RunMacroAction run = node.gameObject.AddComponent<RunMacroAction>();
         pi.getServoByServoID(0x11).angleCorrection = 5;
-        pi.actionsList.Add(new ProjectInfo.ActionInfo { actionID = 4, moves = new List<ProjectInfo.ServoMove> { new ProjectInfo.ServoMove { servoID = 0x11, angle = 50, useTime = 300 } } });
+        pi.actionsList.Add(Action(4, (0x11, 50, 300)));
         node.syncActionToDevice(4);
         Assert.Equal(Bytes(1, 0x11, Int(45, 2), Int(30, 2)), Payload(Sent().Single(), 20050));
         Assert.Equal(1, pi.getServoByServoID(0x11).beLock);
@@ -234,9 +228,9 @@ public class UploadTests : AppTest
         Connect();
         ProjectInfo pi = UserData.getInstance().createNewProject();
         pi.createNewServo(0x11).angleCorrection = 10;
-        pi.actionsList.Add(new ProjectInfo.ActionInfo { actionID = 7, name = "Wave", moves = new List<ProjectInfo.ServoMove> { new ProjectInfo.ServoMove { servoID = 0x11, angle = 50, useTime = 300 } } });
-        ProjectInfo.MacroInfo mi = ProjectInfo.createNewMacroInfo("Go");
-        mi.items.Add(new ProjectInfo.MacroItem { codeID = 7, type = 0 });
+        pi.actionsList.Add(Action(7, (0x11, 50, 300)));
+        pi.actionsList[0].name = "Wave";
+        ProjectInfo.MacroInfo mi = Macro(8, (7, 0, 100, 1));
         pi.macroList.Add(mi);
         UserData.getInstance().saveProjectInfo(pi);
 
@@ -251,7 +245,7 @@ public class UploadTests : AppTest
         List<string> sent = Sent();
         Assert.Equal(Int(pi.projectID, 4), Payload(sent[2], 30120));
         Assert.Equal(Int(pi.joystickList[0].joystickID, 4), Payload(sent[3], 40030).Take(4));
-        Assert.Equal(Bytes(Int(mi.macroID, 4), Name("Go"), Int(1, 2), Int(7, 4), 0, 100, Int(1, 2), Int(300, 4)), Payload(sent[4], 30070));
+        Assert.Equal(Bytes(Int(mi.macroID, 4), Name("M8"), Int(1, 2), Int(7, 4), 0, 100, Int(1, 2), Int(300, 4)), Payload(sent[4], 30070));
         Assert.Equal(Bytes(Int(7, 4), Name("Wave"), Int(1, 2), 0x11, Int(40, 2), Int(30, 2)), Payload(sent[5], 30030));
         Assert.Equal(Bytes(Int(1, 2), 0x11, Int(10, 2), Name("#1-1")), Payload(sent[6], 30110));
 

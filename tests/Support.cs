@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using BLE.Manager;
+using Project;
 using UnityEngine;
 using Xunit;
 
@@ -108,6 +109,16 @@ public abstract class AppTest
     protected static byte[] Bytes(params object[] parts)
     {
         return parts.SelectMany(p => p is byte[] a ? a : new[] { Convert.ToByte(p) }).ToArray();
+    }
+
+    protected static ProjectInfo.ActionInfo Action(int id, params (int servo, int angle, int time)[] moves)
+    {
+        return new ProjectInfo.ActionInfo { actionID = id, moves = moves.Select(m => new ProjectInfo.ServoMove { servoID = m.servo, angle = m.angle, useTime = m.time }).ToList() };
+    }
+
+    protected static ProjectInfo.MacroInfo Macro(int id, params (int code, int type, int scale, int count)[] items)
+    {
+        return new ProjectInfo.MacroInfo { macroID = id, name = "M" + id, items = items.Select(i => new ProjectInfo.MacroItem { codeID = i.code, type = i.type, scale = i.scale, count = i.count }).ToList() };
     }
 
     protected static void Frames(int count, float deltaTime = 0.05f)
