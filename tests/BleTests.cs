@@ -98,7 +98,7 @@ public class BleTests : AppTest
         bs.AddActionRequest(100000107, "动作1", new ArrayList { new ProjectInfo.ServoMove { servoID = 0x11, angle = 5, useTime = 500 } });
         bs.AddMacroRequest(100000106, "M", new List<ProjectInfo.MacroItem> { new ProjectInfo.MacroItem { codeID = 100000107, type = 0, scale = 150, count = 2, allTime = 1000 } });
         bs.AddJoystickTableRequest(7, "J", new ArrayList { new ProjectInfo.JoystickButton { buttonID = 4096, name = "↑", pressDownID = 1, pressLongID = -1, pressUpID = 3, Uninterruptible = 0 } });
-        bs.AddServoParameterRequest(new List<ProjectInfo.ServoInfo> { new ProjectInfo.ServoInfo { servoID = 0x11, angleCorrection = -3, name = "#1-1" } });
+        bs.AddServoParameterRequest(new List<ProjectInfo.ServoInfo> { new ProjectInfo.ServoInfo { servoID = 0x11, angleCorrection = -3, name = "#1-1" }, new ProjectInfo.ServoInfo { servoID = 0x12, name = null } });
         List<string> sent = Sent();
 
         Assert.Equal("134C051D2A4E0000F9", sent[0]);
@@ -107,7 +107,7 @@ public class BleTests : AppTest
         Assert.Equal(Bytes(Int(100000107, 4), Name("动作1"), Int(1, 2), 0x11, Int(5, 2), Int(50, 2)), Payload(sent[3], 30030));
         Assert.Equal(Bytes(Int(100000106, 4), Name("M"), Int(1, 2), Int(100000107, 4), 0, 150, Int(2, 2), Int(1000, 4)), Payload(sent[4], 30070));
         Assert.Equal(Bytes(Int(7, 4), Name("J"), Int(1, 2), Int(4096, 4), Name("↑"), Int(1, 4), Int(-1, 4), Int(3, 4), 0), Payload(sent[5], 40030));
-        Assert.Equal(Bytes(Int(1, 2), 0x11, Int(-3, 2), Name("#1-1")), Payload(sent[6], 30110));
+        Assert.Equal(Bytes(Int(2, 2), 0x11, Int(-3, 2), Name("#1-1"), 0x12, Int(0, 2), new byte[32]), Payload(sent[6], 30110));
     }
 
     [Fact]
@@ -135,6 +135,13 @@ public class BleTests : AppTest
         Assert.Single(Calls("_StopAllSendList"));
         Receive(Reply(30131, Int(5, 4)));
         Assert.Equal(3, Sent().Count);
+
+        // Draining while frames are still being queued sends the first one.
+        BLEScript.bOneByOne = true;
+        BLESender.getInstance().QueryMemorySizeRequest();
+        BLESender.getInstance().QueryProjectIDRequest();
+        ble.sendOneByOneList();
+        Assert.Equal(new[] { 10030, 30130, 30130, 10030 }, Sent().Select(Command));
     }
 
     [Fact]
@@ -176,7 +183,7 @@ public class BleTests : AppTest
     }
 
     [Fact]
-    public void BatteryIsReportedWithoutAProject()
+    public void BatteryIsReportedWithOrWithoutAProject()
     {
         BLEScript ble = Connect();
         float battery = 0;
@@ -184,6 +191,10 @@ public class BleTests : AppTest
         Receive(Reply(10041, Int(7800, 2)));
         Assert.Equal(7800, battery);
         Assert.Equal(7800, ble.getConnectedBLEItem().ElectricQuantity);
+        BLEHandler.setCurProjectInfo(new ProjectInfo());
+        Receive(Reply(10041, Int(7000, 2)));
+        Assert.Equal(7000, battery);
+        Assert.Equal(7000, ble.getConnectedBLEItem().ElectricQuantity);
     }
 
     [Fact]
@@ -267,6 +278,10 @@ public class BleTests : AppTest
 
         Receive(Reply(40021, Bytes(Int(77, 4), Name("J"), Int(1, 2), up, 0)));
         Assert.Equal(0, jb.Uninterruptible);
+        // A button the project does not know is stepped over.
+        byte[] unknown = Bytes(Int(9999, 4), Name("?"), Int(1, 4), Int(2, 4), Int(3, 4));
+        Receive(Reply(40021, Bytes(Int(77, 4), Name("J"), Int(2, 2), unknown, Int(4096, 4), Name("↑"), Int(21, 4), Int(22, 4), Int(23, 4))));
+        Assert.Equal((21, 22, 23), (jb.pressDownID, jb.pressLongID, jb.pressUpID));
         Receive(Reply(40061, Int(78, 4)));
         Assert.Equal(78, pi.useJoystickID);
     }

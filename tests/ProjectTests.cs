@@ -216,8 +216,13 @@ public class ProjectRuleTests : AppTest
         pi.addNewServo(new ProjectInfo.ServoInfo { servoID = 0x11, angleCorrection = 10 });
         pi.addNewServo(new ProjectInfo.ServoInfo { servoID = 0x12, angleCorrection = -10 });
         pi.addNewServo(new ProjectInfo.ServoInfo { servoID = 0x13, unitType = ProjectInfo.UnitType.UnitTypeADC });
-        List<ProjectInfo.ServoMove> moves = pi.getCurrectMovesOfAction(Action(1, (0x11, 50, 300), (0x12, 90, 300), (0x13, 100, 300)));
+        List<ProjectInfo.ServoMove> moves = pi.getCurrectMovesOfAction(Action(1, (0x11, 50, 300), (0x12, 90, 300), (0x13, 100, 300), (0x14, 10, 300)));
         Assert.Equal(new[] { 40, 95, 2148 }, moves.Select(m => m.angle));
         Assert.All(moves, m => Assert.Equal(300, m.useTime));
+
+        // Putting the correction back skips a servo the project does not have.
+        pi.actionsList.Add(Action(2, (0x14, 10, 300), (0x11, 50, 300)));
+        pi.resetAllActionByAngleCorrection();
+        Assert.Equal(new[] { 10, 60 }, pi.actionsList[0].moves.Select(m => m.angle));
     }
 }

@@ -58,6 +58,11 @@ public class StoreTests : AppTest
         Assert.False(File.Exists(UserDataXML.getFullPathByProjectID(ri.mRockerID)));
         Restart();
         Assert.Empty(RockerInfo.getAllRockerInfos());
+
+        // A rocker created before the list was ever read is kept.
+        Restart();
+        RockerInfo first = RockerInfo.createNewRockerInfo();
+        Assert.Equal(first.mRockerID, Assert.Single(RockerInfo.getAllRockerInfos()).mRockerID);
     }
 
     [Fact]

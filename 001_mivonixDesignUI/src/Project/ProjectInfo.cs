@@ -738,6 +738,8 @@ namespace Project{
 			{
 				ServoMove sm=new ServoMove();
 				ServoInfo si=getServoByServoID(ai.moves[i].servoID);
+				if(si==null)
+					continue;
 				sm.servoID=ai.moves[i].servoID;
 				int cAngle=getCurrectAngle(si,ai.moves[i].angle,si.angleCorrection);
 				sm.angle=getSendDataAngle(si.unitType,cAngle);
@@ -998,6 +1000,7 @@ namespace Project{
 					if(si==null)
 					{
 						Debug.Log("resetAllActionByAngleCorrection 出错了 没有这个舵机！！!!");
+						continue;
 					}
 					move.angle+=si.angleCorrection;
 				}

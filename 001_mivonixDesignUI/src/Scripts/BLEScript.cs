@@ -109,7 +109,7 @@ namespace BLE.Manager
         {
             BLEScript[] ourScripts = transform.GetComponents<BLEScript>();
 
-            if (ourScripts.Length > 1)
+            if (ourScripts.Length > 1 && _instance != this)
             {
                 Destroy(this);
             }
@@ -447,7 +447,9 @@ namespace BLE.Manager
             Debug.Log("sendOneByOneList " + mSendOneByOneData.Count);
             if (mSendOneByOneData.Count > 0)
             {
-                sendData((byte[])mSendOneByOneData[0]);
+                BLEItem ble = getConnectedBLEItem();
+                if (ble != null)
+                    sendData(ble.uuid, (byte[])mSendOneByOneData[0]);
                 mSendOneByOneData.RemoveAt(0);
 			}
 		}

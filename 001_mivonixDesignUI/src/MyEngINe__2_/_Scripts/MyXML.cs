@@ -110,8 +110,8 @@ namespace MyXML
             else
                 str = strFileData;
             sw1 = System.IO.File.CreateText(fileName);
-            sw1.Write(str);
-            sw1.Close();
+            try { sw1.Write(str); }
+            finally { sw1.Close(); }
 
         }
 
@@ -120,8 +120,9 @@ namespace MyXML
             if (!File.Exists(fileName))
                 return String.Empty;
             StreamReader sr = File.OpenText(fileName);
-            string s = sr.ReadToEnd();
-            sr.Close();
+            string s;
+            try { s = sr.ReadToEnd(); }
+            finally { sr.Close(); }
             if (isEncryption)
                 return Decrypt(s);
             return s;

@@ -44,7 +44,7 @@ public class BLEPublic {
         }
     }
     public void setDataFromString(string str, int num, byte[] bd, int startIndex) {
-        byte[] bs = System.Text.Encoding.Unicode.GetBytes(str);
+        byte[] bs = str == null ? new byte[0] : System.Text.Encoding.Unicode.GetBytes(str);
         string bsLog = "setDataFromString["+str+"]->";
         for (int ci = 0; ci < num; ci++) {
             if (str != null && bs.Length > ci) {

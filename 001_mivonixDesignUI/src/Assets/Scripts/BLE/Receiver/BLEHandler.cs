@@ -227,6 +227,15 @@ namespace BLE.Receiver {
             }
             Debug.Log("handleData 收到数据[" + data.Length +  "]:  command:" + commandType +", "+ BLEScript.byteToHexStr(data) );
             switch (commandType) {
+            case 10041:
+                Debug.Log("<==伺服端回傳電量");
+                if (hasBytes(data, 8, 2) && BLEScript.getInstance().getConnectedBLEItem() != null) {
+                    BLEScript.getInstance().getConnectedBLEItem().ElectricQuantity = getIntFromData(data, 8, 2);
+                    if (electricQuantityBack != null) {
+                        electricQuantityBack(getIntFromData(data, 8, 2));
+                    }
+                }
+                break;
             case 10011:
                 Debug.Log("<==伺服端回傳傳輸模式設定結果");
 				projectInfo.transmissionMode = getIntFromByte(data [8]);
@@ -652,6 +661,7 @@ namespace BLE.Receiver {
                     int id = getIntFromData(data, li2, 4);
                     ProjectInfo.JoystickButton jb = projectInfo.getJoystickButtonByButtonID(id);
                     if (jb == null) {
+                        li2 += bNewProtocol ? 49 : 48;
                         continue;
                     }
                     li2 += 4;

@@ -166,7 +166,8 @@ namespace Rocker
             RockerInfo info = new RockerInfo();
             info.mRockerID = Project.ProjectInfo.getNextProjectID();
             info.mRockerName = "自定义摇杆";
-            mRockerInfos.Add(info);
+            if (mRockerInfos != null)
+                mRockerInfos.Add(info);
             info.saveTheRockerInfo();
 
             mIDs.Add(info.mRockerID.ToString());
