@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using BLE.Manager;
 using CSV;
 using Data.UserData;
@@ -47,6 +49,21 @@ public class LanguageTests : AppTest
         }
         Assert.Equal("Yes", csv.GetStringByKey("YES"));
         Assert.Equal(string.Empty, csv.GetStringByKey("No such key"));
+    }
+
+    [Fact]
+    public void AnotherTableReplacesTheFirstToItsLastCharacter()
+    {
+        string folder = Path.Combine(AppContext.BaseDirectory, "Resources", "Tables");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "Other.csv"), "Key,A,B,C\nOnly,one,two,three");
+        CSVManger csv = CSVManger.GetInstance();
+        csv.LoadFile("Language/Language");
+        Assert.True(csv.LoadFile("Tables/Other"));
+        Assert.Equal(2, csv.getRowNum());
+        csv.mColIndex = 3;
+        Assert.Equal("three", csv.GetStringByKey("Only"));
+        Assert.Equal(string.Empty, csv.GetStringByKey("Project"));
     }
 
     [Fact]

@@ -58,6 +58,19 @@ public class RunTests : AppTest
     }
 
     [Fact]
+    public void ScaledActionHoldsForItsScaledTime()
+    {
+        Setup();
+        RunMacroAction run = Add<RunMacroAction>("Robot");
+        run.runMacroForBack(Macro(22, (1, 0, 200, 1)), false, steps.Add);
+        int frames = 0;
+        for (; !steps.Contains(-1) && frames < 400; frames++) UnityEngine.Host.Frame(0.05f);
+        Assert.InRange(frames, 40, 42);
+        Assert.Equal(new[] { 0, -1 }, steps);
+        Assert.Equal(90, pi.getServoByServoID(0x11).angle);
+    }
+
+    [Fact]
     public void SecondRunWaitsUnlessInterruptible()
     {
         ProjectInfo.MacroInfo mi = Setup();
@@ -168,6 +181,8 @@ public class LockTests : AppTest
         node.setAllServosLock(true, backs.Add);
         Assert.Equal(new[] { 0 }, backs);
         Assert.All(pi.servos, s => Assert.Equal(1, s.beLock));
+        node.setAllServosLock(false, backs.Add);
+        Assert.Equal(new[] { 0, 0 }, backs);
         Assert.Empty(Sent());
     }
 

@@ -279,6 +279,7 @@ namespace UnityEngine
     {
         readonly string url;
         public WWW(string url) { this.url = url; }
+        public bool isDone { get { return true; } }
         public Texture2D texture { get { return Texture2D.FromPngFile(url.StartsWith("file://") ? url.Substring(7) : url); } }
     }
 
@@ -291,6 +292,7 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public void Play() { }
+        public bool isPlaying { get { return false; } }
     }
 
     public class Animator : Behaviour

@@ -31,7 +31,8 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
         public override void RemoveAllListeners() { listeners.Clear(); }
 
-        internal void Invoke(T0 arg0)
+        /// <summary>Stand-in API: the host's input delivers an event (an EventTrigger's pointer down or up).</summary>
+        public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0);
         }

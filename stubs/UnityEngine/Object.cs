@@ -128,7 +128,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
         internal T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-        public T GetComponentInChildren<T>() { return Tree(false).SelectMany(g => g.components.OfType<T>()).FirstOrDefault(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return Tree(includeInactive).SelectMany(g => g.components.OfType<T>()).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         internal T[] GetComponentsInChildren<T>(bool includeInactive) { return Tree(includeInactive).SelectMany(g => g.components.OfType<T>()).ToArray(); }
 
@@ -206,7 +206,7 @@ namespace UnityEngine
         public bool CompareTag(string tag) { return gameObject.tag == tag; }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 
@@ -239,6 +239,8 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
     }
 
+    public sealed class Coroutine { internal IEnumerator routine; }
+
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started;
@@ -268,7 +270,7 @@ namespace UnityEngine
         public void CancelInvoke() { pending.RemoveAll(p => p.routine == null); }
         public void CancelInvoke(string methodName) { pending.RemoveAll(p => p.routine == null && p.name == methodName); }
 
-        public void StartCoroutine(IEnumerator routine) { Step(new Pending { routine = routine }); }
+        public Coroutine StartCoroutine(IEnumerator routine) { Step(new Pending { routine = routine }); return new Coroutine { routine = routine }; }
 
         public void StartCoroutine(string methodName)
         {
@@ -277,6 +279,7 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { pending.RemoveAll(p => p.routine != null && p.name == methodName); }
+        public void StopCoroutine(Coroutine routine) { pending.RemoveAll(p => p.routine == routine.routine); }
 
         // Runs a coroutine to its next yield: WaitForSeconds resumes after that time, anything else next frame.
         void Step(Pending p)

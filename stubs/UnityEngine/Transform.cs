@@ -18,6 +18,7 @@ namespace UnityEngine
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
+        public int GetSiblingIndex() { return parent == null ? 0 : parent.children.IndexOf(this); }
 
         // Keeps the world position and rotation, as Unity's SetParent does by default.
         public void SetParent(Transform p)

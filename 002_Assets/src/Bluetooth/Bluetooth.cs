@@ -183,6 +183,10 @@ public class Bluetooth : MonoBehaviour
             else
             {
                 string s = AppData.AppUserData.getStringByKey(info.uuid);
+                if (s == null || s.Length == 0)
+                {
+                    s = info.name;
+                }
                 ifd.text = s;
             }
         });

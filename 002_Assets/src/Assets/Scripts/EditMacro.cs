@@ -846,7 +846,7 @@ public class EditMacro : PublicNode {
                 si.Name = ai.name;
                 si.CastTime = mPi.getActionUseTime(ai.actionID);
                 si.ID = ai.actionID;
-                si.Scale = 1;
+                si.Scale = mitem.scale;
                 initMacroItemInfo(mSelectMacroItem.gameObject, si);
             }
         }

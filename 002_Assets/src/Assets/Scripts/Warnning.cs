@@ -21,7 +21,7 @@ public class Warnning : MonoBehaviour {
 			mWarnning = Instantiate(prefab) as GameObject;
 			mWarnning.transform.SetParent(transform);
 			mWarnning.transform.GetComponent<RectTransform> ().anchoredPosition3D = new Vector3 (0, 0, 0);
-			mWarnning.transform.GetComponent<RectTransform> ().localScale = new Vector2 (1, 1);
+			mWarnning.transform.GetComponent<RectTransform> ().localScale = new Vector3 (1, 1, 1);
 
 			//设置按钮点击回调
 			int i = 0;

@@ -203,6 +203,7 @@ public class ZhuanAnDang : PublicNode
 					};
 					BLEHandler.getInstance().setReceiveDataBackFunction(receiveDataBack);
 					BLESender.getInstance().QueryProjectIDRequest();
+					Invoke("loadProjectTimeOut", 3.5f);
 				}
             }
         });
@@ -284,6 +285,7 @@ public class ZhuanAnDang : PublicNode
             return;
         }
         bExporting = false;
+        CancleExportToDeviceLoadFromDevice();
         Warnning warnning = this.GetComponent<Warnning>();
         warnning.showWarning("Prefabs/Warnning/ConnectWarnning");
 		string wString = CSVManger.GetInstance().GetStringByKey("Load project timeout");

@@ -30,6 +30,6 @@ public class UIPolygon : Image {
 
 	public override bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera)
 	{
-		return polygon.OverlapPoint(eventCamera.ScreenToWorldPoint(screenPoint));
+		return polygon.OverlapPoint(eventCamera == null ? (Vector3)screenPoint : eventCamera.ScreenToWorldPoint(screenPoint));
 	}
 }

@@ -30,7 +30,7 @@ public class ValueSlider : MonoBehaviour
                 mInput.text = value;
             }
             float val = mValue;
-            float.TryParse(value, out val);
+            if (!float.TryParse(value, out val)) val = mValue;
             if (mSlider != null)
             {
                 val = Mathf.Min(mSlider.maxValue, val);

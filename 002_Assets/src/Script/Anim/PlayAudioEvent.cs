@@ -24,7 +24,7 @@ public class PlayAudioEvent : MonoBehaviour
         yield return new WaitForSeconds(time);
 
         mAudiosource = GetComponent<AudioSource>();
-        if (mAudiosource != null)
+        if (mAudiosource != null && !mAudiosource.isPlaying)
         {
             Destroy(mAudiosource);
         }

@@ -125,7 +125,7 @@ public class PublicNode : MonoBehaviour
 			}
 		}
 		
-		if(BLEScript.getInstance().getConnectedBLEItem() == null) 
+		if(bLock && BLEScript.getInstance().getConnectedBLEItem() == null) 
 		{
 			if (mSetLockBack != null) 
 			{

@@ -228,7 +228,7 @@ public class Robot3D : PublicNode
 					string servoNameByServoID = ProjectInfo.getServoNameByServoID(allSelectedServoIDs[k]);
 					GameObject gameObject = mServoPool.findObjectByName(servoNameByServoID);
 					Transform transform2 = gameObject.transform.Find("Axis/ChildNode");
-					for (int l = 0; l < transform2.childCount; l++)
+					for (int l = transform2.childCount - 1; l >= 0; l--)
 					{
 						ServoItem component2 = transform2.GetChild(l).GetComponent<ServoItem>();
 						component2.transform.SetParent(mPlan);
@@ -646,6 +646,7 @@ public class Robot3D : PublicNode
 			if (mAdjustAngle != null)
 			{
 				mAdjustAngle.showValueOfMultiselect();
+				mAdjustAngle.setValueBack(null);
 			}
 		}
 		else
@@ -785,6 +786,7 @@ public class Robot3D : PublicNode
 		if (servoInfo == null)
 		{
 			mUseTime.setValueShow(0f);
+			mUseTime.setValueBack(null);
 		}
 		else
 		{
@@ -1272,6 +1274,10 @@ public class Robot3D : PublicNode
 		{
 			if (touchNum != mTouchNum)
 			{
+				if (touchNum < 2)
+				{
+					mTouchMode = TouchModle.None;
+				}
 				mStartPoses = getTouchesPos();
 				mRobotStartPoses = base.transform.localPosition;
 				Vector3 localScale = base.transform.localScale;

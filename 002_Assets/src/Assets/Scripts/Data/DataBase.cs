@@ -353,7 +353,7 @@ namespace JaltaVik
 			//创建专案节点
 			XmlElement project = doc.CreateElement("Project");
 			project.SetAttribute("ID","536489725");
-			project.SetAttribute ("Version", "1");
+			project.SetAttribute ("Version", di.transmissionMode.ToString());
 			project.SetAttribute("LockScreen","false");
 
 

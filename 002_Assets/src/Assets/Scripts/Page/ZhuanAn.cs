@@ -142,7 +142,7 @@ public class ZhuanAn : PublicNode
                             if (obj == 1)
                             {
                                 ScrollViewGameObjectList[n].RemoveAt(i);
-                                if (bMacro)
+                                if (n == 0)
                                 {
                                     mPi.removeMacroOfMacroID(TheNode.MacroID);
                                     mPi.removeMacroFromMacro(TheNode.MacroID);

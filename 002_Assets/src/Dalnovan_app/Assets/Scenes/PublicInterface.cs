@@ -245,16 +245,17 @@ public class PublicInterface : MonoBehaviour
                         break;
                     }
                 }
-                if (string.Compare(SceneName, "LastScene") == 0)
+                string nextScene = SceneName;
+                if (string.Compare(nextScene, "LastScene") == 0)
                 {
-                    SceneName = RuntimeInfos.GetInstance().BackToLastScene();
+                    nextScene = RuntimeInfos.GetInstance().BackToLastScene();
                 }
                 else
                 {
                     RuntimeInfos.GetInstance().NextScene();
                 }
 
-                SceneManager.LoadScene(SceneName);
+                SceneManager.LoadScene(nextScene);
             });
         }
     }

@@ -357,6 +357,7 @@ public class Control : MonoBehaviour
                 else if (DeleteMode && Draggable == true)
                 {
                     Debug.Log("选中删除");
+                    CurrentIndex = btn.transform.GetSiblingIndex();
                     CurrentButtonInfos.OnOffDeleteTarget();
                     UserDefinedButtons[CurrentIndex] = CurrentButtonInfos;
                     // 选中效果,选中为打开,再次点击关闭

@@ -20,7 +20,8 @@ namespace HTP
                 showItem(mPublicPanel.canShowHTP());
             }
             mParent = transform.parent;
-            showItem(false);
+            if (mPublicPanel == null)
+                showItem(false);
         }
 
         void Start()
@@ -30,10 +31,10 @@ namespace HTP
 
         public void showItem(bool bShow)
         {
-            transform.GetComponentInChildren<TextManager>().updateLanguage();
+            transform.GetComponentInChildren<TextManager>(true).updateLanguage();
             gameObject.SetActive(bShow);
-            transform.GetComponentInChildren<Image>().raycastTarget = false;
-            transform.GetComponentInChildren<Text>().raycastTarget = false;
+            transform.GetComponentInChildren<Image>(true).raycastTarget = false;
+            transform.GetComponentInChildren<Text>(true).raycastTarget = false;
         }
     }
 }

@@ -191,7 +191,7 @@ public class MacroItem : MonoBehaviour
 
             Vector3 pos = GetComponent<RectTransform>().anchoredPosition3D;
             float posX = pos.x + delta * (bBigger ? 1 : -1);
-            if (pos.x * posX < 0 || Math.Abs(posX - mDistPosX) > Math.Abs(pos.x - mDistPosX))
+            if ((pos.x - mDistPosX) * (posX - mDistPosX) < 0 || Math.Abs(posX - mDistPosX) > Math.Abs(pos.x - mDistPosX))
             {
                 bMoving = false;
                 pos.x = mDistPosX;

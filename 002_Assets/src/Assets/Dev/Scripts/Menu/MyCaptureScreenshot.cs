@@ -123,6 +123,7 @@ namespace ScreenShot
 
             byte[] bytes = screenShot.EncodeToPNG();
             File.WriteAllBytes(savePath, bytes);
+            Destroy(screenShot);
             Debug.Log(string.Format("截屏了一张照片: {0}", savePath));
             camera.transform.Find("shotbg").gameObject.SetActive(false);
         }
@@ -169,6 +170,7 @@ namespace ScreenShot
 
             string imgAdress = "file://" + imageFile;
             WWW www = new WWW(imgAdress);
+            while (!www.isDone) { }
             Texture2D texture2d = www.texture;
             Sprite m = Sprite.Create(texture2d,
                 new Rect(0, 0, texture2d.width, texture2d.height), new Vector2(0.5f, 0.5f));

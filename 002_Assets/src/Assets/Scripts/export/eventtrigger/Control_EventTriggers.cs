@@ -75,6 +75,7 @@ public class Control_EventTriggers : MonoBehaviour {
     }
 
     Dictionary<EventTrigger, BtnEventInfos> AllBtn = new Dictionary<EventTrigger,BtnEventInfos>();
+    Dictionary<BtnEventInfos, Coroutine> LongPress = new Dictionary<BtnEventInfos, Coroutine>();
 
     public readonly float PDtoLP = 1.0f;
 
@@ -148,10 +149,17 @@ public class Control_EventTriggers : MonoBehaviour {
             entry.callback.AddListener(delegate(BaseEventData arg0) {
                 if(ctrl.EditMode || ctrl.DeleteMode)
                     return;
-                StartCoroutine(BeginLongPressCheck(curEvent));
+                LongPress[curEvent] = StartCoroutine(BeginLongPressCheck(curEvent));
             });
             entry.eventID = EventTriggerType.PointerDown;
             trigger.triggers.Add(entry);
+            EventTrigger.Entry release = new EventTrigger.Entry();
+            release.eventID = EventTriggerType.PointerUp;
+            release.callback.AddListener(delegate(BaseEventData arg0) {
+                if(LongPress.ContainsKey(curEvent))
+                    StopCoroutine(LongPress[curEvent]);
+            });
+            trigger.triggers.Add(release);
         }
         else if(entry.eventID == EventTriggerType.PointerUp)
         {
@@ -169,7 +177,7 @@ public class Control_EventTriggers : MonoBehaviour {
     {
         yield return new WaitForSeconds(PDtoLP);
         Debug.Log("=============长按===========\n");
-        StartCoroutine(SendLongPressEvent(curEvent));
+        LongPress[curEvent] = StartCoroutine(SendLongPressEvent(curEvent));
     }
 
     IEnumerator SendLongPressEvent(BtnEventInfos curEvent)
@@ -179,7 +187,7 @@ public class Control_EventTriggers : MonoBehaviour {
         Debug.Log("获取时间长度");
         float t = 2;
         yield return new WaitForSeconds(t);
-        StartCoroutine(SendLongPressEvent(curEvent));
+        LongPress[curEvent] = StartCoroutine(SendLongPressEvent(curEvent));
     }
 
     private void CheckAndSendEntry(BtnEventInfos curEvent)
@@ -229,6 +237,7 @@ public class Control_EventTriggers : MonoBehaviour {
     {
         EntryInfo tempET = EntryBuffer[0];
         tempET.Done = true;
+        EntryBuffer[0] = tempET;
         AddToTestEntryList(false);
         EntryBuffer.RemoveAt(0);
         Invoke("EventStart", 0);

@@ -79,6 +79,7 @@ namespace ServoAction
             }
             mRunMacroInfos.Clear();
             mRunUseTime = 0;
+            bIsRunning = false;
         }
 
         public bool isRunning()
@@ -136,7 +137,7 @@ namespace ServoAction
             {
                 diffseconde = seconde - msecontd;
             }
-            if (diffseconde * 1000 + millisecond - mmsec < 100)
+            if (diffseconde * 1000 + millisecond - mmsec >= 0 && diffseconde * 1000 + millisecond - mmsec < 100)
             {
                 Debug.Log("出问题了...[" + runcounter + "]前秒=" + msecontd + ",前毫秒=" + mmsec + ";   现秒=" + seconde + ", 现毫秒=" + millisecond);
                 System.Threading.Thread.Sleep(100 - (diffseconde * 1000 + millisecond - mmsec));
@@ -335,7 +336,7 @@ namespace ServoAction
                 RunMacroInfo rmi = mRunMacroInfos[0];
                 mCurRunMacro = rmi;
                 runMacroForBack(rmi.mi, rmi.realTime, rmi.back);
-                mRunMacroInfos.RemoveAt(0);
+                mRunMacroInfos.Remove(rmi);
             }
             //长按=====
             else if (mLongPressMark)
@@ -363,7 +364,7 @@ namespace ServoAction
             if (mActionList != null && mActionList.Count > 0)
             {
                 RunAction ra = mActionList[0];
-                if (ra.delateTime > 0 && ra.delateTime < mDelayTimeSpend * 1000F)
+                if (ra.ai == null && ra.delateTime < mDelayTimeSpend * 1000F)
                 {//延时超过，当前时间应该等于刚好符合：延时定义值
                     float difTime = mDelayTimeSpend * 1000F - ra.delateTime;
                     int cRet = runNextAction();
@@ -380,14 +381,14 @@ namespace ServoAction
             }
 
             if ((mServoStartPos != null && mServoStartPos.Count > 0) ||
-               (mActionList != null && mActionList.Count > 0 && mActionList[0].delateTime == 0))
+               (mActionList != null && mActionList.Count > 0 && mActionList[0].ai != null))
             {
 
                 if (mServoStartPos == null)
                 {
                     runActionFun(mActionList[0]);
                 }
-                float useTime = 0;
+                float useTime = BLEHandler.getCurProjectInfo().getActionUseTime(mActionRunInfo.ai.actionID);
                 List<ProjectInfo.ServoMove> compMoves = new List<ProjectInfo.ServoMove>();
 
                 for (int index = 0; index < mServoStartPos.Count; index++)
@@ -437,7 +438,7 @@ namespace ServoAction
                 }
                 compMoves.Clear();
 
-                if (mServoStartPos.Count == 0)
+                if (mServoStartPos.Count == 0 && mActionTimeSpend * 1000F >= useTime * mActionRunInfo.runRatio / 100F)
                 {
                     mServoStartPos = null;
                 }

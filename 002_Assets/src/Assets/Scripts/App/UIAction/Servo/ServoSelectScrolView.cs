@@ -344,6 +344,7 @@ public class ServoSelectScrolView : MonoBehaviour
     public void deleteServo(int servoID)
     {
         mSelectedIDs.Remove(servoID);
+        mActionSelectedIDs.Remove(servoID);
         ServoSelect select = findItemByServoID(servoID);
         GameObject obj = select.gameObject;
         Destroy(obj);
@@ -358,6 +359,14 @@ public class ServoSelectScrolView : MonoBehaviour
         select.addSelectBack((int id, bool bSelect) =>
         {
             selectItem(id, bSelect);
+        });
+        select.addActionSelectBack((int id, bool bSelect) =>
+        {
+            selectActionItem(id, bSelect);
+            if (mActionSelectBack != null)
+            {
+                mActionSelectBack(mActionSelectedIDs);
+            }
         });
 
         obj.transform.SetParent(mContent);

@@ -209,6 +209,7 @@ public class DuojiDisplay : PublicNode
     void OnDestroy()
     {
         BLE.Receiver.BLEHandler.getInstance().setReceiveDataBackFunction(null);
+        BLE.Receiver.BLEHandler.getInstance().setConnectBackFunction(null);
     }
 
     public void receiveDataBack(int command)

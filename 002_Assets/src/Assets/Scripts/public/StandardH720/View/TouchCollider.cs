@@ -22,8 +22,8 @@ public class TouchCollider : MonoBehaviour {
         // 设置新的大小尺寸
         size.x = screenWidth - mLeft - mRight;
         size.y = screenHeight - mTop - mBottom;
-        offset.x = (mLeft - mRight) / 2;
-        offset.y = (mBottom - mTop) / 2;
+        offset.x = (mLeft - mRight) / 2f;
+        offset.y = (mBottom - mTop) / 2f;
         collider.size = size;
         collider.offset = offset;
     }

@@ -41,6 +41,12 @@ namespace CSV
             mFileName = fileName;
 
             TextAsset SwitchFileContent = Resources.Load(fileName, typeof(TextAsset)) as TextAsset;
+            if (SwitchFileContent == null)
+            {
+                mFileName = string.Empty;
+                return false;
+            }
+            dataArr.Clear();
             mySplit(SwitchFileContent.text);
             return true;
         }
@@ -156,7 +162,7 @@ namespace CSV
             {
                 /* last field */
                 m_lastCols = true;
-                j = s.Length - 1;
+                j = s.Length;
             }
 
             if (k == -1)
