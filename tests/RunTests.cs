@@ -96,6 +96,7 @@ public class RunTests : AppTest
     public void RealTimeRunSendsEachActionToTheRobot()
     {
         ProjectInfo.MacroInfo mi = Setup();
+        pi.actionsList[1].moves.Add(new ProjectInfo.ServoMove { servoID = 0x14, angle = 5, useTime = 100 });
         RunMacroAction run = Add<RunMacroAction>("Robot");
         run.runMacroForBack(mi, true, steps.Add);
         RunUntil(() => steps.Contains(-1));

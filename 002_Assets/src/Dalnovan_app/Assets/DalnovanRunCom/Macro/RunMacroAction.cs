@@ -278,6 +278,8 @@ namespace ServoAction
                 startInfo.useTime = move.useTime;
 
                 ProjectInfo.ServoInfo curSInfo = BLEHandler.getCurProjectInfo().getServoByServoID(startInfo.servoID);
+                if (curSInfo == null)
+                    continue;
                 startInfo.angle = curSInfo.angle;//要从当前页面指令表里得到角度，而不是从project文件得到当前角度
                 mServoStartPos.Add(startInfo);
             }
