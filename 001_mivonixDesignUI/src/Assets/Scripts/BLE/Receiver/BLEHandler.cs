@@ -210,32 +210,23 @@ namespace BLE.Receiver {
 		private void handleData(string uuid, byte[] data) {
 			int commandType = this.getCommandType (data);
             ProjectInfo projectInfo = curProjectInfo;
-            if (curProjectInfo == null) {
-                Debug.Log("收到数据，但没有指定接收专案");
-                if (commandType == 10041 && hasBytes(data, 8, 2)) {
-                    // 获取电量
-                    int yadc = getIntFromData(data, 8, 2);
-                    Debug.Log("电量：" + yadc);
-                    if (BLEScript.getInstance().getConnectedBLEItem() != null) {
-                        BLEScript.getInstance().getConnectedBLEItem().ElectricQuantity = yadc;
-                        if (electricQuantityBack != null) {
-                            electricQuantityBack(yadc);
-                        }
+            if (commandType == 10041 && hasBytes(data, 8, 2)) {
+                // 获取电量
+                int yadc = getIntFromData(data, 8, 2);
+                Debug.Log("电量：" + yadc);
+                if (BLEScript.getInstance().getConnectedBLEItem() != null) {
+                    BLEScript.getInstance().getConnectedBLEItem().ElectricQuantity = yadc;
+                    if (electricQuantityBack != null) {
+                        electricQuantityBack(yadc);
                     }
                 }
+            }
+            if (curProjectInfo == null) {
+                Debug.Log("收到数据，但没有指定接收专案");
                 return;
             }
             Debug.Log("handleData 收到数据[" + data.Length +  "]:  command:" + commandType +", "+ BLEScript.byteToHexStr(data) );
             switch (commandType) {
-            case 10041:
-                Debug.Log("<==伺服端回傳電量");
-                if (hasBytes(data, 8, 2) && BLEScript.getInstance().getConnectedBLEItem() != null) {
-                    BLEScript.getInstance().getConnectedBLEItem().ElectricQuantity = getIntFromData(data, 8, 2);
-                    if (electricQuantityBack != null) {
-                        electricQuantityBack(getIntFromData(data, 8, 2));
-                    }
-                }
-                break;
             case 10011:
                 Debug.Log("<==伺服端回傳傳輸模式設定結果");
 				projectInfo.transmissionMode = getIntFromByte(data [8]);
