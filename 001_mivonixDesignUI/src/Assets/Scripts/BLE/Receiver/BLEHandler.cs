@@ -242,15 +242,15 @@ namespace BLE.Receiver {
                 projectInfo.canUseMemerySize = getIntFromData(data,8, 4);
                 projectInfo.allMemerySize = getIntFromData(data, 12, 4);
                 break;
-            case 20011:
+            case (int)ReceiveData.ReceiveType.ServosInfo:
                 Debug.Log("<==伺服端回傳查詢舵機清單");
-                int onlineServerCount11 = getIntFromByte(data[8]);
+                int servoIDCount = getIntFromByte(data[8]);
                 projectInfo.onLineServoIDs.Clear();
-                for (int i = 0; i < onlineServerCount11 && hasBytes(data, 9 + i, 1); i++) {
+                for (int i = 0; i < servoIDCount && hasBytes(data, 9 + i, 1); i++) {
                     projectInfo.onLineServoIDs.Add(getIntFromByte(data [9 + i]));
                 }
                 break;
-            case 20021:
+            case (int)ReceiveData.ReceiveType.AllServoInfo:
                 Debug.Log("<==伺服端回傳查詢舵機內容");
 				int onlineServerCount = getIntFromByte(data[8]);
                 if (onlineServerCount > 36) {
@@ -262,10 +262,10 @@ namespace BLE.Receiver {
 						if (!hasBytes(data, di, 11)) {
 							break;
 						}
-						int data1 = BLEPublic.getIntFromByte(data[di]);
+						int servoID = BLEPublic.getIntFromByte(data[di]);
 						di++;
-						int line = data1 / 16;
-						int index = data1 % 16;
+						int line = servoID / 16;
+						int index = servoID % 16;
 						if (line < 1 || line > projectInfo.lineMax) {
 							Debug.Log("舵机所在串列为："+line+"; 超出范围...");
 							i = onlineServerCount;
@@ -276,11 +276,10 @@ namespace BLE.Receiver {
 							i = onlineServerCount;
 							break;
 						}
-                        ProjectInfo.ServoInfo newServo = null;
-                        newServo = projectInfo.createNewServo(data1);
+                        ProjectInfo.ServoInfo newServo = projectInfo.createNewServo(servoID);
                         if (newServo == null) {
                             newServo = new ProjectInfo.ServoInfo();
-                            newServo.servoID = data1;
+                            newServo.servoID = servoID;
                             projectInfo.setServoDefaultPos(newServo); // 默认位置赋值
                             projectInfo.addNewServo(newServo);
                         }
@@ -331,7 +330,7 @@ namespace BLE.Receiver {
 					}
 				}
                 break;
-            case 20031:
+            case (int)ReceiveData.ReceiveType.SetServoParaAck:
                 Debug.Log("<==伺服端回傳設定舵機參數結果");
 				if (!hasBytes(data, 8, 3)) {
 					break;
@@ -368,9 +367,9 @@ namespace BLE.Receiver {
                 if (!hasBytes(data, 8, 2)) {
                     break;
                 }
-                int actionCount311 = getIntFromData(data,8, 2);
+                int actionCount = getIntFromData(data,8, 2);
                 int bi = 10;
-				for (int i = 0; i < actionCount311 && hasBytes(data, bi, 36); i++) {
+				for (int i = 0; i < actionCount && hasBytes(data, bi, 36); i++) {
 					int id = getIntFromData (data, bi, 4);
 					bi += 4;
 					ProjectInfo.ActionInfo ai = projectInfo.findActionByActionID (id);
@@ -390,8 +389,8 @@ namespace BLE.Receiver {
                 if (!hasBytes(data, 8, 4)) {
                     break;
                 }
-                int actionID312 = getIntFromData(data, 8, 4);
-                if (actionID312 == 0) {
+                int actionID = getIntFromData(data, 8, 4);
+                if (actionID == 0) {
                     Debug.Log("伺服端回傳查詢動作內容 失败！！！");
                     break;
                 }
@@ -407,7 +406,7 @@ namespace BLE.Receiver {
                 bool bhaveAction = false;
 				for (int ii = 0; ii < projectInfo.actionsList.Count; ii++) {
 					ProjectInfo.ActionInfo ai = projectInfo.actionsList [ii];
-					if (ai.actionID == actionID312) {
+					if (ai.actionID == actionID) {
 						ai.name = actionName;
 						bool bClear = false;
                         if (ai.moves == null || ai.moves.Count == 0) {
@@ -432,7 +431,7 @@ namespace BLE.Receiver {
 				}
 				if (!bhaveAction) {
 					ProjectInfo.ActionInfo ai = new ProjectInfo.ActionInfo ();
-					ai.actionID = actionID312;
+					ai.actionID = actionID;
 					ai.name = actionName;
 					ai.moves = new System.Collections.Generic.List<ProjectInfo.ServoMove> ();
 					for (int jj = 0; jj < servoCount && hasBytes(data, ci, 5); jj++) {
@@ -461,21 +460,21 @@ namespace BLE.Receiver {
                 if (!hasBytes(data, 8, 2)) {
                     break;
                 }
-                int macroCount315 = getIntFromData(data,8, 2);
-                int start315 = 10;
-				for (int i = 0; i < macroCount315 && hasBytes(data, start315, 36); i++) {
-					int id = getIntFromData (data, start315, 4);
-					start315 += 4;
+                int macroCount = getIntFromData(data,8, 2);
+                int start = 10;
+				for (int i = 0; i < macroCount && hasBytes(data, start, 36); i++) {
+					int id = getIntFromData (data, start, 4);
+					start += 4;
 					ProjectInfo.MacroInfo mi = projectInfo.findMacroByMacroID (id);
 					if (mi == null) {
 						mi = new ProjectInfo.MacroInfo ();
 						mi.macroID = id;
 						mi.items = new System.Collections.Generic.List<ProjectInfo.MacroItem> ();
-						mi.name = getStringFromData (data, start315, 32);
+						mi.name = getStringFromData (data, start, 32);
                         mi.name = BLEPublic.cleanStringLastData(mi.name);
 						projectInfo.macroList.Add (mi);
 					}
-					start315 += 32;
+					start += 32;
 				}
                 break;
             case 30061:
@@ -483,7 +482,7 @@ namespace BLE.Receiver {
                 if (!hasBytes(data, 8, 38)) {
                     break;
                 }
-                int macroID316 = getIntFromData(data, 8, 4);
+                int macroID = getIntFromData(data, 8, 4);
                 int ei = 12;
                 string macroName = getStringFromData(data, ei, 32);
                 macroName = BLEPublic.cleanStringLastData(macroName);
@@ -493,7 +492,7 @@ namespace BLE.Receiver {
 				bool bHaveFindID = false;
 				for (int i = 0; i < projectInfo.macroList.Count; i++) {
 					ProjectInfo.MacroInfo mi = projectInfo.macroList [i];
-					if (mi.macroID == macroID316) {
+					if (mi.macroID == macroID) {
 						bool bClear = false;
                         if (mi.items == null || mi.items.Count == 0) {
                             mi.items = new System.Collections.Generic.List<ProjectInfo.MacroItem>();
@@ -525,7 +524,7 @@ namespace BLE.Receiver {
 
 				if (!bHaveFindID) {
 					ProjectInfo.MacroInfo mi = new ProjectInfo.MacroInfo ();
-					mi.macroID = macroID316;
+					mi.macroID = macroID;
 					mi.name = macroName;
 					mi.items = new System.Collections.Generic.List<ProjectInfo.MacroItem> ();
 					for (int j = 0; j < macroItemCount && hasBytes(data, ei, 12); j++) {
@@ -592,8 +591,8 @@ namespace BLE.Receiver {
                 break;
             case 30121:
                 Debug.Log("<==伺服端回傳寫入專案識別碼結果");
-                int writeProjectID123 = getIntFromData(data, 8, 1);
-                if (writeProjectID123 == 0) {
+                int writeProjectIDResult = getIntFromData(data, 8, 1);
+                if (writeProjectIDResult == 0) {
                     Debug.Log("客戶端請求寫入專案識別碼 失败");
                 }
                 break;
@@ -639,7 +638,7 @@ namespace BLE.Receiver {
                 int joyCount2 = getIntFromData(data, li2, 2);
                 li2 += 2;
 
-                bool bNewProtocol = (dataLength == 38 + joyCount2 * 49 ? (true) : false);
+                bool bNewProtocol = dataLength == 38 + joyCount2 * 49;
                 if (bNewProtocol) {
                     Debug.Log("<<--新协议-->>");
                 } else {
