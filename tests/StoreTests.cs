@@ -84,11 +84,11 @@ public class StoreTests : AppTest
     public void ServoPositionsAreSavedPerProjectAndReadBack()
     {
         ServoPosition.getInstance().readAllServoPosition();
-        ServoPosition.getInstance().saveServoPosition(new ServoData { projectID = 5, servoPop = new ArrayList { new ServoPos { servoID = 0x11, parentServoID = 0x12, x = 1, y = -2, z = 3, rx = 90, ry = 180, rz = 270 } } });
+        ServoPosition.getInstance().saveServoPosition(new ServoData { projectID = 5, servoPosList = new ArrayList { new ServoPos { servoID = 0x11, parentServoID = 0x12, x = 1, y = -2, z = 3, rx = 90, ry = 180, rz = 270 } } });
 
         Restart();
         ServoPosition.getInstance().readAllServoPosition();
-        ServoPos p = (ServoPos)Assert.Single(ServoPosition.getInstance().getServoDataByProjectID(5).servoPop);
+        ServoPos p = (ServoPos)Assert.Single(ServoPosition.getInstance().getServoDataByProjectID(5).servoPosList);
         Assert.Equal((0x11, 0x12, 1, -2, 3, 90, 180, 270), (p.servoID, p.parentServoID, p.x, p.y, p.z, p.rx, p.ry, p.rz));
         Assert.Null(ServoPosition.getInstance().getServoDataByProjectID(6));
     }

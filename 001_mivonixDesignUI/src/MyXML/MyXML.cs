@@ -48,9 +48,7 @@ namespace MyXML
 
         public static string getFullPathByKey(string key)
         {
-            string path = string.Empty;
-
-            path = Application.persistentDataPath;
+            string path = Application.persistentDataPath;
 
             string fullPath = path + "/" + key + ".svproj";
             return fullPath;

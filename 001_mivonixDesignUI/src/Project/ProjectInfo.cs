@@ -468,10 +468,10 @@ namespace Project{
 			{
 				for(int i=0;i<actionsList.Count;i++)
 				{
-					ActionInfo mi=actionsList[i];
-					if(mi.actionID==actionID)
+					ActionInfo ai=actionsList[i];
+					if(ai.actionID==actionID)
 					{
-						return mi;
+						return ai;
 					}
 				}
 			}

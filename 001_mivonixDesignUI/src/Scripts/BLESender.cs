@@ -78,14 +78,14 @@ namespace BLE.Sender
 				}
 			}
 
-			int index = 0;
+			int sum = 0;
 
 			for(int i=0;i<(len-1);i++)
 			{
-				index += senddata[i];
+				sum += senddata[i];
 			}
 
-			senddata[len - 1] = (byte)(index & 0xFF);
+			senddata[len - 1] = (byte)(sum & 0xFF);
 
 			return senddata;
 		}
@@ -179,7 +179,7 @@ namespace BLE.Sender
 				j++;
 				setDataFromInt(sm.angle, 2, bd, j);
 				j += 2;
-				setDataFromInt((int)(sm.useTime/10), 2, bd, j);
+				setDataFromInt(sm.useTime/10, 2, bd, j);
 				j += 2;
 			}
 			Debug.Log ("==>客戶端請求舵機移動到指定角度 20050");
@@ -219,7 +219,7 @@ namespace BLE.Sender
 				index++;
 				setDataFromInt(sm.angle, 2, bd, index);
 				index += 2;
-				setDataFromInt((int)(sm.useTime/10), 2, bd, index);
+				setDataFromInt(sm.useTime/10, 2, bd, index);
 				index += 2;
 			}
 			Debug.Log ("==>客戶端請求新增動作 30030");
@@ -262,16 +262,16 @@ namespace BLE.Sender
 			index += 2;
 			for(int i=0; i< mis.Count; i++)
 			{
-                ProjectInfo.MacroItem sm = mis [i];
-				setDataFromInt(sm.codeID, 4, bd, index);
+                ProjectInfo.MacroItem mi = mis [i];
+				setDataFromInt(mi.codeID, 4, bd, index);
 				index += 4;
-				setDataFromInt(sm.type, 1, bd, index);
+				setDataFromInt(mi.type, 1, bd, index);
 				index++;
-				setDataFromInt(sm.scale, 1, bd, index);
+				setDataFromInt(mi.scale, 1, bd, index);
 				index++;
-				setDataFromInt(sm.count, 2, bd, index);
+				setDataFromInt(mi.count, 2, bd, index);
 				index += 2;
-				setDataFromInt(sm.allTime, 4, bd, index);
+				setDataFromInt(mi.allTime, 4, bd, index);
 				index += 4;
 			}
 			Debug.Log ("==>客戶端請求新增巨集 30070");
@@ -310,12 +310,12 @@ namespace BLE.Sender
 			index += 2;
 			for(int i=0; i< sis.Count; i++)
 			{
-                ServoInfo sm = sis [i];
-				setDataFromInt(sm.servoID, 1, bd, index);
+                ServoInfo si = sis [i];
+				setDataFromInt(si.servoID, 1, bd, index);
 				index++;
-				setDataFromInt(sm.angleCorrection, 2, bd, index);
+				setDataFromInt(si.angleCorrection, 2, bd, index);
 				index += 2;
-				setDataFromString(sm.name, 32, bd, index);
+				setDataFromString(si.name, 32, bd, index);
 				index += 32;
 			}
 			Debug.Log ("==>客戶端請求新增舵機參數 30110");

@@ -37,7 +37,6 @@ namespace AppData {
 		}
 
 		public static string getStringByKey(string key) {
-			string filepath = getAppUserDataPath();
 			XmlDocument xml = getAppUserDataXml();
 			XmlNodeList root_data = xml.GetElementsByTagName("UserData");
 			XmlElement tableNode = ((XmlElement)root_data[0]);

@@ -16,7 +16,6 @@ public class BLEPublic {
         return resault;
     }
     public short getShortFromData(byte[] data, int index) {
-        int resault = 0x7fff;
         int res = data[index];
         res += data[index + 1] * 256;
         short sres = (short)res;
@@ -65,10 +64,6 @@ public class BLEPublic {
                 break;
             }
             datalen++;
-        }
-        byte[] data2 = new byte[datalen];
-        for (int i = 0; i < datalen; i++) {
-            data2[i] = b[i];
         }
         resualt = System.Text.Encoding.UTF8.GetString(b, 0, datalen);
  

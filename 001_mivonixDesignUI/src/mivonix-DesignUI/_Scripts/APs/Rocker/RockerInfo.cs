@@ -240,14 +240,13 @@ namespace Rocker
         public void saveTheRockerInfo()
         {
             string path = UserDataXML.getFullPathByProjectID(this.mRockerID);
-            string fullPaht = path;
-            if (File.Exists(fullPaht)){
-				File.Delete(fullPaht);
+            if (File.Exists(path)){
+				File.Delete(path);
 			}
 
             XmlDocument xml = new XmlDocument();
             saveToXml(xml, null);
-            xml.Save(fullPaht);
+            xml.Save(path);
         }
 
 

@@ -22,7 +22,7 @@ namespace Servo
 	public class ServoData
 	{
 		public int projectID;
-		public ArrayList servoPop;
+		public ArrayList servoPosList;
 	}
 	
 	public class ServoPosition
@@ -107,27 +107,27 @@ namespace Servo
 			
 			foreach(ServoData sd in AllServoPos)
 			{
-				XmlElement psElement = xml.CreateElement("Project");
+				XmlElement projectElement = xml.CreateElement("Project");
 				
-				psElement.SetAttribute("ID", (sd.projectID).ToString());
+				projectElement.SetAttribute("ID", (sd.projectID).ToString());
 				
-				foreach(ServoPos psButton in sd.servoPop )
+				foreach(ServoPos servoPos in sd.servoPosList )
 				{
-					XmlElement buttonElement = xml.CreateElement("Servo");
+					XmlElement servoElement = xml.CreateElement("Servo");
 					
-					buttonElement.SetAttribute("servoID", 			psButton.servoID.ToString());
-					buttonElement.SetAttribute("parentID", 			psButton.parentServoID.ToString());
-					buttonElement.SetAttribute("x", 				psButton.x.ToString());
-					buttonElement.SetAttribute("y", 				psButton.y.ToString());
-					buttonElement.SetAttribute("z", 				psButton.z.ToString());
-					buttonElement.SetAttribute("rx", 				psButton.rx.ToString());
-					buttonElement.SetAttribute("ry", 				psButton.ry.ToString());
-					buttonElement.SetAttribute("rz", 				psButton.rz.ToString());
+					servoElement.SetAttribute("servoID", 			servoPos.servoID.ToString());
+					servoElement.SetAttribute("parentID", 			servoPos.parentServoID.ToString());
+					servoElement.SetAttribute("x", 				servoPos.x.ToString());
+					servoElement.SetAttribute("y", 				servoPos.y.ToString());
+					servoElement.SetAttribute("z", 				servoPos.z.ToString());
+					servoElement.SetAttribute("rx", 				servoPos.rx.ToString());
+					servoElement.SetAttribute("ry", 				servoPos.ry.ToString());
+					servoElement.SetAttribute("rz", 				servoPos.rz.ToString());
 
-					psElement.AppendChild(buttonElement);
+					projectElement.AppendChild(servoElement);
 				}
 				
-				root.AppendChild(psElement);
+				root.AppendChild(projectElement);
 				
 			}
 			
@@ -158,30 +158,30 @@ namespace Servo
 			
 			xmlDoc.Load(xmlPath);
 			
-			XmlNodeList psNodeList  = xmlDoc.SelectSingleNode("ServoPos").ChildNodes;    //node1
+			XmlNodeList projectNodeList  = xmlDoc.SelectSingleNode("ServoPos").ChildNodes;    //node1
 			
-			foreach(XmlElement psEle in psNodeList )    //node1 的节点 node2
+			foreach(XmlElement projectEle in projectNodeList )    //node1 的节点 node2
 			{
 				ServoData sd = new ServoData();
 
-				sd.servoPop = new ArrayList();
-				sd.projectID = int.Parse(psEle.GetAttribute("ID"));
+				sd.servoPosList = new ArrayList();
+				sd.projectID = int.Parse(projectEle.GetAttribute("ID"));
 				
-				foreach(XmlElement servoEle in psEle.ChildNodes)    //node2 的节点 node3
+				foreach(XmlElement servoEle in projectEle.ChildNodes)    //node2 的节点 node3
 				{
-					ServoPos psButton = new ServoPos();
+					ServoPos servoPos = new ServoPos();
 					
-					psButton.servoID = int.Parse(servoEle.GetAttribute("servoID"));
-					psButton.parentServoID = int.Parse(servoEle.GetAttribute("parentID"));
-					psButton.x = int.Parse(servoEle.GetAttribute("x"));
-					psButton.y = int.Parse(servoEle.GetAttribute("y"));
-					psButton.z = int.Parse(servoEle.GetAttribute("z"));
-					psButton.rx = int.Parse(servoEle.GetAttribute("rx"));
-					psButton.ry = int.Parse(servoEle.GetAttribute("ry"));
-					psButton.rz = int.Parse(servoEle.GetAttribute("rz"));
+					servoPos.servoID = int.Parse(servoEle.GetAttribute("servoID"));
+					servoPos.parentServoID = int.Parse(servoEle.GetAttribute("parentID"));
+					servoPos.x = int.Parse(servoEle.GetAttribute("x"));
+					servoPos.y = int.Parse(servoEle.GetAttribute("y"));
+					servoPos.z = int.Parse(servoEle.GetAttribute("z"));
+					servoPos.rx = int.Parse(servoEle.GetAttribute("rx"));
+					servoPos.ry = int.Parse(servoEle.GetAttribute("ry"));
+					servoPos.rz = int.Parse(servoEle.GetAttribute("rz"));
 
 					
-					sd.servoPop.Add(psButton);
+					sd.servoPosList.Add(servoPos);
 				}
 				
 				AllServoPos.Add(sd);
