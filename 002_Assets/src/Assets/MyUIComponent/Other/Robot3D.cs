@@ -128,33 +128,33 @@ public class Robot3D : PublicNode
 
 	private void Start()
 	{
-		mPlan = base.transform.Find("ServoNode");
-		string name = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
-		Camera component = base.transform.parent.GetComponent<Camera>();
-		Rect rect = component.rect;
-		if (string.Compare(name, "EditMacro") == 0)
+		mPlan = transform.Find("ServoNode");
+		string sceneName = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+		Camera parentCamera = transform.parent.GetComponent<Camera>();
+		Rect rect = parentCamera.rect;
+		if (string.Compare(sceneName, "EditMacro") == 0)
 		{
 			rect.x = -0.27f;
 			rect.y = 0.13f;
 		}
-		else if (string.Compare(name, "EditAction") == 0)
+		else if (string.Compare(sceneName, "EditAction") == 0)
 		{
 			rect.x = -0.27f;
 			rect.y = -0.13f;
 		}
-		else if (string.Compare(name, "DuojiDisplay") == 0)
+		else if (string.Compare(sceneName, "DuojiDisplay") == 0)
 		{
 			rect.x = -0.25f;
 			rect.y = 0f;
 		}
-		component.rect = rect;
-		Rect rect2 = mShotbg.GetComponent<RectTransform>().rect;
-		Transform transform = mShotbg.transform.Find("Image");
-		Rect rect3 = transform.GetComponent<RectTransform>().rect;
+		parentCamera.rect = rect;
+		Rect shotbgRect = mShotbg.GetComponent<RectTransform>().rect;
+		Transform shotImage = mShotbg.transform.Find("Image");
+		Rect imageRect = shotImage.GetComponent<RectTransform>().rect;
 		mShotbg.gameObject.SetActive(false);
-		rect3.width *= rect2.height / rect3.height;
-		rect3.height = rect2.height;
-		transform.GetComponent<RectTransform>().sizeDelta = new Vector2(rect3.width, rect3.height);
+		imageRect.width *= shotbgRect.height / imageRect.height;
+		imageRect.height = shotbgRect.height;
+		shotImage.GetComponent<RectTransform>().sizeDelta = new Vector2(imageRect.width, imageRect.height);
 		for (int i = 0; i < 3; i++)
 		{
 			if (mPosGroup[i] != null)
@@ -162,11 +162,11 @@ public class Robot3D : PublicNode
 				int j = i;
 				if (i == 2)
 				{
-					mPosGroup[i].setMinMax(0f - mPosLimit, mPosLimit);
+					mPosGroup[i].setMinMax(-mPosLimit, mPosLimit);
 				}
 				else
 				{
-					mPosGroup[i].setMinMax(0f - mPosLimit, mPosLimit);
+					mPosGroup[i].setMinMax(-mPosLimit, mPosLimit);
 				}
 				mPosGroup[i].setValueBack(delegate(float value, bool bSlider)
 				{
@@ -225,23 +225,23 @@ public class Robot3D : PublicNode
 				List<int> allSelectedServoIDs = mSelectView.getAllSelectedServoIDs();
 				for (int k = 0; k < allSelectedServoIDs.Count; k++)
 				{
-					string servoNameByServoID = ProjectInfo.getServoNameByServoID(allSelectedServoIDs[k]);
-					GameObject gameObject = mServoPool.findObjectByName(servoNameByServoID);
-					Transform transform2 = gameObject.transform.Find("Axis/ChildNode");
-					for (int l = transform2.childCount - 1; l >= 0; l--)
+					string servoName = ProjectInfo.getServoNameByServoID(allSelectedServoIDs[k]);
+					GameObject servoObj = mServoPool.findObjectByName(servoName);
+					Transform childNode = servoObj.transform.Find("Axis/ChildNode");
+					for (int l = childNode.childCount - 1; l >= 0; l--)
 					{
-						ServoItem component2 = transform2.GetChild(l).GetComponent<ServoItem>();
-						component2.transform.SetParent(mPlan);
-						ProjectInfo.ServoInfo servoByServoID = curProjectInfo.getServoByServoID(component2.getServoID());
-						Vector3 localPosition = component2.transform.localPosition;
-						servoByServoID.posX = localPosition.x;
-						servoByServoID.posY = localPosition.y;
-						servoByServoID.posZ = localPosition.z;
-						Vector3 eulerAngles = component2.transform.localRotation.eulerAngles;
-						servoByServoID.rotationX = (int)eulerAngles.x;
-						servoByServoID.rotationY = (int)eulerAngles.y;
-						servoByServoID.rotationZ = (int)eulerAngles.z;
-						servoByServoID.ParentInUnity = string.Empty;
+						ServoItem childServo = childNode.GetChild(l).GetComponent<ServoItem>();
+						childServo.transform.SetParent(mPlan);
+						ProjectInfo.ServoInfo childInfo = curProjectInfo.getServoByServoID(childServo.getServoID());
+						Vector3 localPosition = childServo.transform.localPosition;
+						childInfo.posX = localPosition.x;
+						childInfo.posY = localPosition.y;
+						childInfo.posZ = localPosition.z;
+						Vector3 eulerAngles = childServo.transform.localRotation.eulerAngles;
+						childInfo.rotationX = (int)eulerAngles.x;
+						childInfo.rotationY = (int)eulerAngles.y;
+						childInfo.rotationZ = (int)eulerAngles.z;
+						childInfo.ParentInUnity = string.Empty;
 					}
 					mServoPool.deleteServo(allSelectedServoIDs[k]);
 					mSelectView.deleteServo(allSelectedServoIDs[k]);
@@ -253,7 +253,7 @@ public class Robot3D : PublicNode
 		}
 		if (mPosSlider != null)
 		{
-			mPosSlider.minValue = 0f - mPosLimit;
+			mPosSlider.minValue = -mPosLimit;
 			mPosSlider.maxValue = mPosLimit;
 			mPosSlider.setTouchEventBack(delegate(float value, int type)
 			{
@@ -295,14 +295,14 @@ public class Robot3D : PublicNode
 				List<GameObject> allServo = mServoPool.getAllServo();
 				for (int k = 0; k < allServo.Count; k++)
 				{
-					ServoItem component2 = allServo[k].GetComponent<ServoItem>();
-					if (servoIDs.Contains(component2.getServoID()))
+					ServoItem servoItem = allServo[k].GetComponent<ServoItem>();
+					if (servoIDs.Contains(servoItem.getServoID()))
 					{
-						component2.setBeSelected(true);
+						servoItem.setBeSelected(true);
 					}
 					else
 					{
-						component2.setBeSelected(false);
+						servoItem.setBeSelected(false);
 					}
 				}
 				initServoInfoByServoIDs();
@@ -331,14 +331,14 @@ public class Robot3D : PublicNode
 	private void initPosAndRotationAndScale()
 	{
 		ProjectInfo curProjectInfo = BLEHandler.getCurProjectInfo();
-		base.transform.localPosition = curProjectInfo.robotPosition;
-		base.transform.localScale = curProjectInfo.robotScale;
-		base.transform.transform.localEulerAngles = curProjectInfo.robotRotation;
+		transform.localPosition = curProjectInfo.robotPosition;
+		transform.localScale = curProjectInfo.robotScale;
+		transform.localEulerAngles = curProjectInfo.robotRotation;
 	}
 
 	private void showAddServoView(Action<List<GameObject>> back)
 	{
-		if (!(mAddView == null))
+		if (mAddView != null)
 		{
 			mAddView.gameObject.SetActive(true);
 			mAddView.initLines();
@@ -366,23 +366,23 @@ public class Robot3D : PublicNode
 		if (mSelectView != null)
 		{
 			mSelectView.setMultiSelect(bMulti);
-			List<int> list = mSelectView.getAllSelectedServoIDs();
-			initCurServoSetting(list);
+			List<int> selectedIDs = mSelectView.getAllSelectedServoIDs();
+			initCurServoSetting(selectedIDs);
 		}
-		if (!(mBtnMultiSelection != null))
+		if (mBtnMultiSelection == null)
 		{
 			return;
 		}
-		string text;
+		string selectText;
 		if (bMulti)
 		{
-			text = CSVManger.GetInstance().GetStringByKey("Multi Selection");
+			selectText = CSVManger.GetInstance().GetStringByKey("Multi Selection");
 		}
 		else
 		{
-			text = CSVManger.GetInstance().GetStringByKey("Single Selection");
+			selectText = CSVManger.GetInstance().GetStringByKey("Single Selection");
 		}
-		mBtnMultiSelection.transform.Find("Text").GetComponent<Text>().text = text;
+		mBtnMultiSelection.transform.Find("Text").GetComponent<Text>().text = selectText;
 		if (bMulti)
 		{
 			mBtnMultiSelection.GetComponent<Image>().sprite = mBtnMultiSelection.GetComponent<Button>().spriteState.pressedSprite;
@@ -395,8 +395,8 @@ public class Robot3D : PublicNode
 
 	private void selectServoChange(GameObject servoObj)
 	{
-		ServoItem component = servoObj.GetComponent<ServoItem>();
-		selectServo(component.getServoID(), !component.isSelected());
+		ServoItem servoItem = servoObj.GetComponent<ServoItem>();
+		selectServo(servoItem.getServoID(), !servoItem.isSelected());
 	}
 
 	public void selectServo(int servoID, bool bSelect)
@@ -433,22 +433,21 @@ public class Robot3D : PublicNode
 
 	private void initServoFirstPos(GameObject servoObj)
 	{
-		int num = int.Parse(servoObj.name[1].ToString());
-		int num2 = int.Parse(servoObj.name[3].ToString());
+		int line = int.Parse(servoObj.name[1].ToString());
+		int index = int.Parse(servoObj.name[3].ToString());
 		ProjectInfo curProjectInfo = BLEHandler.getCurProjectInfo();
-		int num3 = num * 16 + num2;
-		ProjectInfo.ServoInfo servoByServoID = curProjectInfo.getServoByServoID(num3);
-		Vector3 localPosition = new Vector3(servoByServoID.posX, servoByServoID.posY, servoByServoID.posZ);
+		int servoID = line * 16 + index;
+		ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(servoID);
+		Vector3 localPosition = new Vector3(servoInfo.posX, servoInfo.posY, servoInfo.posZ);
 		servoObj.transform.localPosition = localPosition;
-		Vector3 localEulerAngles = new Vector3(servoByServoID.rotationX, servoByServoID.rotationY, servoByServoID.rotationZ);
+		Vector3 localEulerAngles = new Vector3(servoInfo.rotationX, servoInfo.rotationY, servoInfo.rotationZ);
 		servoObj.transform.localEulerAngles = localEulerAngles;
 	}
 
 	private float getLimitValue(float value, float limit)
 	{
-		float result = value;
-		result = Mathf.Min(value, limit);
-		result = Mathf.Max(result, 0f - limit);
+		float result = Mathf.Min(value, limit);
+		result = Mathf.Max(result, -limit);
 		return result;
 	}
 
@@ -467,12 +466,12 @@ public class Robot3D : PublicNode
 		List<GameObject> allServo = mServoPool.getAllServo();
 		for (int i = 0; i < allSelectedServoIDs.Count; i++)
 		{
-			GameObject gameObject = allServo.Find((GameObject obj) => obj.GetComponent<ServoItem>().getServoID() == allSelectedServoIDs[i]);
+			GameObject servoObj = allServo.Find((GameObject obj) => obj.GetComponent<ServoItem>().getServoID() == allSelectedServoIDs[i]);
 			Vector3 localPosition;
-			ProjectInfo.ServoInfo servoByServoID = BLEHandler.getCurProjectInfo().getServoByServoID(allSelectedServoIDs[i]);
+			ProjectInfo.ServoInfo servoInfo = BLEHandler.getCurProjectInfo().getServoByServoID(allSelectedServoIDs[i]);
 			if (bRelative)
 			{
-				localPosition = new Vector3(servoByServoID.posX, servoByServoID.posY, servoByServoID.posZ);
+				localPosition = new Vector3(servoInfo.posX, servoInfo.posY, servoInfo.posZ);
 				if (index == 0)
 				{
 					localPosition.x += value / mPosRate;
@@ -491,8 +490,7 @@ public class Robot3D : PublicNode
 			}
 			else
 			{
-				Vector3 vector = gameObject.transform.localPosition;
-				localPosition = vector;
+				localPosition = servoObj.transform.localPosition;
 				if (index == 0)
 				{
 					localPosition.x = value / mPosRate;
@@ -508,31 +506,31 @@ public class Robot3D : PublicNode
 				localPosition.x = getLimitValue(localPosition.x, mPosLimit / mPosRate);
 				localPosition.y = getLimitValue(localPosition.y, mPosLimit / mPosRate);
 				localPosition.z = getLimitValue(localPosition.z, mPosLimit / mPosRate);
-				servoByServoID.posX = localPosition.x;
-				servoByServoID.posY = localPosition.y;
-				servoByServoID.posZ = localPosition.z;
+				servoInfo.posX = localPosition.x;
+				servoInfo.posY = localPosition.y;
+				servoInfo.posZ = localPosition.z;
 			}
-			gameObject.transform.localPosition = localPosition;
+			servoObj.transform.localPosition = localPosition;
 		}
 		if (allSelectedServoIDs.Count > 0)
 		{
-			GameObject gameObject2 = allServo.Find((GameObject obj) => obj.GetComponent<ServoItem>().getServoID() == allSelectedServoIDs[allSelectedServoIDs.Count - 1]);
-			Vector3 localPosition2 = gameObject2.transform.localPosition;
-			float value2 = 0f;
+			GameObject lastServoObj = allServo.Find((GameObject obj) => obj.GetComponent<ServoItem>().getServoID() == allSelectedServoIDs[allSelectedServoIDs.Count - 1]);
+			Vector3 lastPosition = lastServoObj.transform.localPosition;
+			float showValue = 0f;
 			if (index == 0)
 			{
-				value2 = localPosition2.x * mPosRate;
+				showValue = lastPosition.x * mPosRate;
 			}
 			else if (index == 1)
 			{
-				value2 = localPosition2.y * mPosRate;
+				showValue = lastPosition.y * mPosRate;
 			}
 			else if (index == 2)
 			{
-				value2 = localPosition2.z * mPosRate;
+				showValue = lastPosition.z * mPosRate;
 			}
-			Debug.Log("servoPos:" + value2);
-			mPosGroup[index].setValueShow(value2);
+			Debug.Log("servoPos:" + showValue);
+			mPosGroup[index].setValueShow(showValue);
 		}
 		bPosSliderSetting = false;
 	}
@@ -543,12 +541,12 @@ public class Robot3D : PublicNode
 		List<GameObject> allServo = mServoPool.getAllServo();
 		for (int i = 0; i < allSelectedServoIDs.Count; i++)
 		{
-			GameObject gameObject = allServo.Find((GameObject obj) => obj.GetComponent<ServoItem>().getServoID() == allSelectedServoIDs[i]);
-			ProjectInfo.ServoInfo servoByServoID = BLEHandler.getCurProjectInfo().getServoByServoID(allSelectedServoIDs[i]);
-			Vector3 localPosition = gameObject.transform.localPosition;
-			servoByServoID.posX = localPosition.x;
-			servoByServoID.posY = localPosition.y;
-			servoByServoID.posZ = localPosition.z;
+			GameObject servoObj = allServo.Find((GameObject obj) => obj.GetComponent<ServoItem>().getServoID() == allSelectedServoIDs[i]);
+			ProjectInfo.ServoInfo servoInfo = BLEHandler.getCurProjectInfo().getServoByServoID(allSelectedServoIDs[i]);
+			Vector3 localPosition = servoObj.transform.localPosition;
+			servoInfo.posX = localPosition.x;
+			servoInfo.posY = localPosition.y;
+			servoInfo.posZ = localPosition.z;
 		}
 	}
 
@@ -568,9 +566,8 @@ public class Robot3D : PublicNode
 		List<GameObject> allServo = mServoPool.getAllServo();
 		for (int i = 0; i < allSelectedServoIDs.Count; i++)
 		{
-			GameObject gameObject = allServo.Find((GameObject obj) => obj.GetComponent<ServoItem>().getServoID() == allSelectedServoIDs[i]);
-			ServoItem component = gameObject.GetComponent<ServoItem>();
-			ProjectInfo.ServoInfo servoByServoID = BLEHandler.getCurProjectInfo().getServoByServoID(allSelectedServoIDs[i]);
+			GameObject servoObj = allServo.Find((GameObject obj) => obj.GetComponent<ServoItem>().getServoID() == allSelectedServoIDs[i]);
+			ProjectInfo.ServoInfo servoInfo = BLEHandler.getCurProjectInfo().getServoByServoID(allSelectedServoIDs[i]);
 			value %= 360f;
 			if (value < 0f)
 			{
@@ -578,22 +575,22 @@ public class Robot3D : PublicNode
 			}
 			if (index == 0)
 			{
-				servoByServoID.rotationX = (int)value;
+				servoInfo.rotationX = (int)value;
 			}
 			if (index == 1)
 			{
-				servoByServoID.rotationY = (int)value;
+				servoInfo.rotationY = (int)value;
 			}
 			if (index == 2)
 			{
-				servoByServoID.rotationZ = (int)value;
+				servoInfo.rotationZ = (int)value;
 			}
-			Vector3 localEulerAngles = gameObject.transform.localEulerAngles;
+			Vector3 localEulerAngles = servoObj.transform.localEulerAngles;
 			localEulerAngles.x = mRotGroup[0].getValue();
 			localEulerAngles.y = mRotGroup[1].getValue();
 			localEulerAngles.z = mRotGroup[2].getValue();
 			Debug.Log("舵机角度：" + localEulerAngles.ToString());
-			gameObject.transform.localEulerAngles = localEulerAngles;
+			servoObj.transform.localEulerAngles = localEulerAngles;
 		}
 	}
 
@@ -612,15 +609,15 @@ public class Robot3D : PublicNode
 			List<GameObject> allServo = mServoPool.getAllServo();
 			for (int i = 0; i < allSelectedServoIDs.Count; i++)
 			{
-				GameObject gameObject = allServo.Find((GameObject obj) => obj.GetComponent<ServoItem>().getServoID() == allSelectedServoIDs[i]);
-				ProjectInfo.ServoInfo servoByServoID = curProjectInfo.getServoByServoID(allSelectedServoIDs[i]);
-				int num = (int)value;
+				GameObject servoObj = allServo.Find((GameObject obj) => obj.GetComponent<ServoItem>().getServoID() == allSelectedServoIDs[i]);
+				ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(allSelectedServoIDs[i]);
+				int angle = (int)value;
 				if (!isEditMacroOrAction())
 				{
-					num = ProjectInfo.getCurrectAngle(servoByServoID, (int)value, servoByServoID.angleCorrection);
+					angle = ProjectInfo.getCurrectAngle(servoInfo, (int)value, servoInfo.angleCorrection);
 				}
-				servoByServoID.angle = num;
-				gameObject.GetComponent<ServoItem>().setServoAngle(num);
+				servoInfo.angle = angle;
+				servoObj.GetComponent<ServoItem>().setServoAngle(angle);
 			}
 			sendRealTime();
 			bAngleSetting = false;
@@ -638,8 +635,8 @@ public class Robot3D : PublicNode
 		initCurServoSetting(allSelectedServoIDs);
 		initServoParentNodeSetting(allSelectedServoIDs);
 		setServoParentServoName(allSelectedServoIDs);
-		int num = curProjectInfo.getAngleMax(curProjectInfo.IsAngleUnitDegree);
-		mAngle.setMinMax(-num, num);
+		int angleMax = curProjectInfo.getAngleMax(curProjectInfo.IsAngleUnitDegree);
+		mAngle.setMinMax(-angleMax, angleMax);
 		if (allSelectedServoIDs.Count == 0)
 		{
 			mAngle.showValueOfMultiselect();
@@ -651,18 +648,18 @@ public class Robot3D : PublicNode
 		}
 		else
 		{
-			ProjectInfo.ServoInfo servoByServoID = curProjectInfo.getServoByServoID(allSelectedServoIDs[allSelectedServoIDs.Count - 1]);
-			int num2 = servoByServoID.angle;
+			ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(allSelectedServoIDs[allSelectedServoIDs.Count - 1]);
+			int angle = servoInfo.angle;
 			if (!isEditMacroOrAction())
 			{
-				num2 += servoByServoID.angleCorrection;
+				angle += servoInfo.angleCorrection;
 			}
-			num2 = (int)Mathf.Min(mAngle.getMax(), num2);
-			num2 = (int)Mathf.Max(mAngle.getMin(), num2);
-			mAngle.setValueShow(num2);
+			angle = (int)Mathf.Min(mAngle.getMax(), angle);
+			angle = (int)Mathf.Max(mAngle.getMin(), angle);
+			mAngle.setValueShow(angle);
 			if (mAdjustAngle != null)
 			{
-				mAdjustAngle.setValueShow(servoByServoID.angleCorrection);
+				mAdjustAngle.setValueShow(servoInfo.angleCorrection);
 				mAdjustAngle.setValueBack(delegate(float value, bool bSlider)
 				{
 					resetAdjustAngle(allSelectedServoIDs, value);
@@ -687,9 +684,9 @@ public class Robot3D : PublicNode
 		}
 		for (int i = 0; i < servoIDs.Count - 1; i++)
 		{
-			ProjectInfo.ServoInfo servoByServoID = curProjectInfo.getServoByServoID(servoIDs[i]);
-			ProjectInfo.ServoInfo servoByServoID2 = curProjectInfo.getServoByServoID(servoIDs[i + 1]);
-			if (!back(servoByServoID, servoByServoID2))
+			ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(servoIDs[i]);
+			ProjectInfo.ServoInfo nextServoInfo = curProjectInfo.getServoByServoID(servoIDs[i + 1]);
+			if (!back(servoInfo, nextServoInfo))
 			{
 				return false;
 			}
@@ -703,14 +700,14 @@ public class Robot3D : PublicNode
 		{
 			return;
 		}
-		int num = 0;
+		int servoID = 0;
 		if (servoIDs.Count > 0)
 		{
-			num = servoIDs[servoIDs.Count - 1];
+			servoID = servoIDs[servoIDs.Count - 1];
 		}
-		ProjectInfo.ServoInfo servoInfo = BLEHandler.getCurProjectInfo().getServoByServoID(num);
-		mChuanLie.text = (num / 16).ToString();
-		mBianHao.text = ProjectInfo.getServoNameByServoID(num);
+		ProjectInfo.ServoInfo servoInfo = BLEHandler.getCurProjectInfo().getServoByServoID(servoID);
+		mChuanLie.text = (servoID / 16).ToString();
+		mBianHao.text = ProjectInfo.getServoNameByServoID(servoID);
 		mWenDu.text = ((servoInfo != null) ? servoInfo.temperature.ToString() : "0");
 		mDianLiu.text = ((servoInfo != null) ? servoInfo.electric.ToString() : "0");
 		mInputName.onValueChanged.RemoveAllListeners();
@@ -751,13 +748,13 @@ public class Robot3D : PublicNode
 				mBtnLock.transform.Find("Text").GetComponent<Text>().text = ((servoInfo.beLock == 1) ? "ON" : "OFF");
 				mBtnLock.onClick.AddListener(delegate
 				{
-					int num2 = (servoInfo.beLock == 1) ? 0 : 1;
+					int newLock = (servoInfo.beLock == 1) ? 0 : 1;
 					for (int k = 0; k < servoIDs.Count; k++)
 					{
 						servoInfo = BLEHandler.getCurProjectInfo().getServoByServoID(servoIDs[k]);
-						servoInfo.beLock = num2;
+						servoInfo.beLock = newLock;
 					}
-					if (num2 == 1)
+					if (newLock == 1)
 					{
 						mBtnLock.transform.Find("Text").GetComponent<Text>().text = "ON";
 					}
@@ -815,22 +812,22 @@ public class Robot3D : PublicNode
 	private void resetAdjustAngle(List<int> servoIDs, float value)
 	{
 		ProjectInfo curProjectInfo = BLEHandler.getCurProjectInfo();
-		int num = 10;
+		int maxCorrection = 10;
 		if (!curProjectInfo.IsAngleUnitDegree)
 		{
-			num = 194;
+			maxCorrection = 194;
 		}
-		int num2 = (int)value;
-		num2 = Mathf.Max(num2, -num);
-		num2 = Mathf.Min(num2, num);
+		int correction = (int)value;
+		correction = Mathf.Max(correction, -maxCorrection);
+		correction = Mathf.Min(correction, maxCorrection);
 		if (mAdjustAngle != null)
 		{
-			mAdjustAngle.setValueShow(num2);
+			mAdjustAngle.setValueShow(correction);
 		}
 		for (int i = 0; i < servoIDs.Count; i++)
 		{
-			ProjectInfo.ServoInfo servoByServoID = curProjectInfo.getServoByServoID(servoIDs[i]);
-			servoByServoID.angleCorrection = num2;
+			ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(servoIDs[i]);
+			servoInfo.angleCorrection = correction;
 		}
 		initServoInfoByServoIDs();
 	}
@@ -838,7 +835,7 @@ public class Robot3D : PublicNode
 	private void initDropDownList(Dropdown dropdown, List<string> list, string selectName)
 	{
 		Sprite image = Resources.Load("image/EditJuji/DataText", typeof(Sprite)) as Sprite;
-		List<Dropdown.OptionData> list2 = new List<Dropdown.OptionData>();
+		List<Dropdown.OptionData> options = new List<Dropdown.OptionData>();
 		int value = 0;
 		for (int i = 0; i < list.Count; i++)
 		{
@@ -846,10 +843,10 @@ public class Robot3D : PublicNode
 			{
 				value = i;
 			}
-			list2.Add(new Dropdown.OptionData(list[i], image));
+			options.Add(new Dropdown.OptionData(list[i], image));
 		}
 		dropdown.ClearOptions();
-		dropdown.options = list2;
+		dropdown.options = options;
 		dropdown.value = value;
 	}
 
@@ -860,98 +857,98 @@ public class Robot3D : PublicNode
 			return;
 		}
 		ProjectInfo curProjectInfo = BLEHandler.getCurProjectInfo();
-		string text = "None";
+		string selectName = "None";
 		if (servoIDs.Count > 0)
 		{
-			ProjectInfo.ServoInfo servoByServoID = curProjectInfo.getServoByServoID(servoIDs[servoIDs.Count - 1]);
-			text = servoByServoID.ParentInUnity;
+			ProjectInfo.ServoInfo lastServoInfo = curProjectInfo.getServoByServoID(servoIDs[servoIDs.Count - 1]);
+			selectName = lastServoInfo.ParentInUnity;
 		}
-		List<ProjectInfo.ServoInfo> list = new List<ProjectInfo.ServoInfo>(curProjectInfo.servos);
-		list.Sort((ProjectInfo.ServoInfo x, ProjectInfo.ServoInfo y) => x.servoID - y.servoID);
-		List<string> list2 = new List<string>();
+		List<ProjectInfo.ServoInfo> servos = new List<ProjectInfo.ServoInfo>(curProjectInfo.servos);
+		servos.Sort((ProjectInfo.ServoInfo x, ProjectInfo.ServoInfo y) => x.servoID - y.servoID);
+		List<string> names = new List<string>();
 		if (servoIDs.Count == 0)
 		{
-			list2.Add("None");
+			names.Add("None");
 		}
 		else
 		{
-			list2.Add("ServoNode");
-			List<int> list3 = new List<int>();
-			for (int i = 0; i < list.Count; i++)
+			names.Add("ServoNode");
+			List<int> candidateIDs = new List<int>();
+			for (int i = 0; i < servos.Count; i++)
 			{
-				if (servoIDs.Count != 1 || servoIDs[0] != list[i].servoID)
+				if (servoIDs.Count != 1 || servoIDs[0] != servos[i].servoID)
 				{
-					list3.Add(list[i].servoID);
+					candidateIDs.Add(servos[i].servoID);
 				}
 			}
-			bool flag;
+			bool bRemoved;
 			do
 			{
-				flag = false;
-				for (int j = 0; j < list3.Count; j++)
+				bRemoved = false;
+				for (int j = 0; j < candidateIDs.Count; j++)
 				{
-					ProjectInfo.ServoInfo servoByServoID2 = curProjectInfo.getServoByServoID(list3[j]);
-					if (servoByServoID2.ParentInUnity.Length <= 0 || servoByServoID2.ParentInUnity[0].ToString() != "#")
+					ProjectInfo.ServoInfo candidateInfo = curProjectInfo.getServoByServoID(candidateIDs[j]);
+					if (candidateInfo.ParentInUnity.Length <= 0 || candidateInfo.ParentInUnity[0].ToString() != "#")
 					{
 						continue;
 					}
-					int servoIDFromName = getServoIDFromName(servoByServoID2.ParentInUnity);
+					int parentServoID = getServoIDFromName(candidateInfo.ParentInUnity);
 					for (int k = 0; k < servoIDs.Count; k++)
 					{
-						if (servoIDs[k] == servoIDFromName)
+						if (servoIDs[k] == parentServoID)
 						{
-							list3.RemoveAt(j);
-							flag = true;
+							candidateIDs.RemoveAt(j);
+							bRemoved = true;
 							break;
 						}
 					}
-					if (flag)
+					if (bRemoved)
 					{
 						break;
 					}
 				}
 			}
-			while (flag);
-			for (int l = 0; l < list3.Count; l++)
+			while (bRemoved);
+			for (int l = 0; l < candidateIDs.Count; l++)
 			{
-				list2.Add(ProjectInfo.getServoNameByServoID(list3[l]));
+				names.Add(ProjectInfo.getServoNameByServoID(candidateIDs[l]));
 			}
 		}
 		mServoParentNodeList.onValueChanged.RemoveAllListeners();
-		initDropDownList(mServoParentNodeList, list2, text);
+		initDropDownList(mServoParentNodeList, names, selectName);
 		mServoParentNodeList.onValueChanged.AddListener(delegate(int index)
 		{
-			string text2 = list2[index];
-			GameObject gameObject = GameObject.Find(text2);
-			if (gameObject.name != "ServoNode")
+			string parentName = names[index];
+			GameObject parentObj = GameObject.Find(parentName);
+			if (parentObj.name != "ServoNode")
 			{
-				gameObject = gameObject.transform.Find("Axis/ChildNode").gameObject;
+				parentObj = parentObj.transform.Find("Axis/ChildNode").gameObject;
 			}
 			for (int m = 0; m < servoIDs.Count; m++)
 			{
-				string servoNameByServoID = ProjectInfo.getServoNameByServoID(servoIDs[m]);
-				GameObject gameObject2 = mServoPool.findObjectByName(servoNameByServoID);
-				gameObject2.transform.parent = gameObject.transform;
-				ProjectInfo.ServoInfo servoByServoID3 = curProjectInfo.getServoByServoID(servoIDs[m]);
-				if (servoNameByServoID == text2)
+				string servoName = ProjectInfo.getServoNameByServoID(servoIDs[m]);
+				GameObject servoObj = mServoPool.findObjectByName(servoName);
+				servoObj.transform.parent = parentObj.transform;
+				ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(servoIDs[m]);
+				if (servoName == parentName)
 				{
-					if (servoByServoID3.ParentInUnity == text2)
+					if (servoInfo.ParentInUnity == parentName)
 					{
-						servoByServoID3.ParentInUnity = "ServoNode";
+						servoInfo.ParentInUnity = "ServoNode";
 					}
 				}
 				else
 				{
-					servoByServoID3.ParentInUnity = text2;
+					servoInfo.ParentInUnity = parentName;
 				}
-				Vector3 localPosition = gameObject2.transform.localPosition;
-				servoByServoID3.posX = localPosition.x;
-				servoByServoID3.posY = localPosition.y;
-				servoByServoID3.posZ = localPosition.z;
-				Vector3 eulerAngles = gameObject2.transform.localRotation.eulerAngles;
-				servoByServoID3.rotationX = (int)eulerAngles.x;
-				servoByServoID3.rotationY = (int)eulerAngles.y;
-				servoByServoID3.rotationZ = (int)eulerAngles.z;
+				Vector3 localPosition = servoObj.transform.localPosition;
+				servoInfo.posX = localPosition.x;
+				servoInfo.posY = localPosition.y;
+				servoInfo.posZ = localPosition.z;
+				Vector3 eulerAngles = servoObj.transform.localRotation.eulerAngles;
+				servoInfo.rotationX = (int)eulerAngles.x;
+				servoInfo.rotationY = (int)eulerAngles.y;
+				servoInfo.rotationZ = (int)eulerAngles.z;
 			}
 			updateServo();
 			initServoInfoByServoIDs();
@@ -961,17 +958,17 @@ public class Robot3D : PublicNode
 
 	private List<int> getParentServoIDs(List<int> servoIDs)
 	{
-		List<int> list = new List<int>();
+		List<int> parentIDs = new List<int>();
 		ProjectInfo curProjectInfo = BLEHandler.getCurProjectInfo();
 		for (int i = 0; i < servoIDs.Count; i++)
 		{
-			ProjectInfo.ServoInfo servoByServoID = curProjectInfo.getServoByServoID(servoIDs[i]);
-			if (servoByServoID.ParentInUnity.Length > 0 && servoByServoID.ParentInUnity[0].ToString() == "#")
+			ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(servoIDs[i]);
+			if (servoInfo.ParentInUnity.Length > 0 && servoInfo.ParentInUnity[0].ToString() == "#")
 			{
-				list.Add(getServoIDFromName(servoByServoID.ParentInUnity));
+				parentIDs.Add(getServoIDFromName(servoInfo.ParentInUnity));
 			}
 		}
-		return list;
+		return parentIDs;
 	}
 
 	private void initCurServoSetting(List<int> servoIDs)
@@ -981,49 +978,49 @@ public class Robot3D : PublicNode
 			return;
 		}
 		ProjectInfo curProjectInfo = BLEHandler.getCurProjectInfo();
-		string text = "None";
-		List<string> list = new List<string>();
-		List<int> list2 = new List<int>();
+		string selectName = "None";
+		List<string> names = new List<string>();
+		List<int> servoIDList = new List<int>();
 		if (servoIDs.Count > 0)
 		{
-			text = ProjectInfo.getServoNameByServoID(servoIDs[servoIDs.Count - 1]);
+			selectName = ProjectInfo.getServoNameByServoID(servoIDs[servoIDs.Count - 1]);
 		}
 		else
 		{
-			list.Add("None");
+			names.Add("None");
 		}
 		if (mSelectView.isMultiSelection())
 		{
 			for (int i = 0; i < servoIDs.Count; i++)
 			{
-				list2.Add(servoIDs[i]);
+				servoIDList.Add(servoIDs[i]);
 			}
 		}
 		else
 		{
 			for (int j = 0; j < curProjectInfo.servos.Count; j++)
 			{
-				list2.Add(curProjectInfo.servos[j].servoID);
+				servoIDList.Add(curProjectInfo.servos[j].servoID);
 			}
 		}
-		list2.Sort((int x, int y) => x - y);
-		for (int k = 0; k < list2.Count; k++)
+		servoIDList.Sort((int x, int y) => x - y);
+		for (int k = 0; k < servoIDList.Count; k++)
 		{
-			list.Add(ProjectInfo.getServoNameByServoID(list2[k]));
+			names.Add(ProjectInfo.getServoNameByServoID(servoIDList[k]));
 		}
 		mSetCurServoList.onValueChanged.RemoveAllListeners();
-		initDropDownList(mSetCurServoList, list, text);
+		initDropDownList(mSetCurServoList, names, selectName);
 		mSetCurServoList.onValueChanged.AddListener(delegate(int index)
 		{
-			string name = list[index];
-			int servoIDFromName = getServoIDFromName(name);
+			string servoName = names[index];
+			int servoID = getServoIDFromName(servoName);
 			if (mSelectView.isMultiSelection())
 			{
-				mSelectView.selectItem(servoIDFromName, true);
+				mSelectView.selectItem(servoID, true);
 			}
 			else
 			{
-				mSelectView.selectItem(servoIDFromName, true);
+				mSelectView.selectItem(servoID, true);
 			}
 		});
 		setDropDownColor(mSetCurServoList);
@@ -1033,16 +1030,16 @@ public class Robot3D : PublicNode
 	{
 		if (servoIDs.Count > 0)
 		{
-			int num = servoIDs[servoIDs.Count - 1];
-			int num2 = num - 1;
-			ProjectInfo.ServoInfo servoByServoID = BLEHandler.getCurProjectInfo().getServoByServoID(num2);
-			if (servoByServoID == null && num2 % 16 != 0)
+			int servoID = servoIDs[servoIDs.Count - 1];
+			int prevServoID = servoID - 1;
+			ProjectInfo.ServoInfo prevServoInfo = BLEHandler.getCurProjectInfo().getServoByServoID(prevServoID);
+			if (prevServoInfo == null && prevServoID % 16 != 0)
 			{
 				mServoParentName.text = "None";
 			}
 			else
 			{
-				mServoParentName.text = getServoParentName(num);
+				mServoParentName.text = getServoParentName(servoID);
 			}
 		}
 		else
@@ -1060,10 +1057,10 @@ public class Robot3D : PublicNode
 		ProjectInfo curProjectInfo = BLEHandler.getCurProjectInfo();
 		if (servoIDs.Count == 1)
 		{
-			ProjectInfo.ServoInfo servoByServoID = curProjectInfo.getServoByServoID(servoIDs[0]);
-			mPosGroup[0].setValueShow(servoByServoID.posX * mPosRate);
-			mPosGroup[1].setValueShow(servoByServoID.posY * mPosRate);
-			mPosGroup[2].setValueShow(servoByServoID.posZ * mPosRate);
+			ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(servoIDs[0]);
+			mPosGroup[0].setValueShow(servoInfo.posX * mPosRate);
+			mPosGroup[1].setValueShow(servoInfo.posY * mPosRate);
+			mPosGroup[2].setValueShow(servoInfo.posZ * mPosRate);
 		}
 		else if (servoIDs.Count == 0)
 		{
@@ -1073,10 +1070,10 @@ public class Robot3D : PublicNode
 		}
 		else
 		{
-			ProjectInfo.ServoInfo servoByServoID = curProjectInfo.getServoByServoID(servoIDs[servoIDs.Count - 1]);
-			mPosGroup[0].setValueShow(servoByServoID.posX * mPosRate);
-			mPosGroup[1].setValueShow(servoByServoID.posY * mPosRate);
-			mPosGroup[2].setValueShow(servoByServoID.posZ * mPosRate);
+			ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(servoIDs[servoIDs.Count - 1]);
+			mPosGroup[0].setValueShow(servoInfo.posX * mPosRate);
+			mPosGroup[1].setValueShow(servoInfo.posY * mPosRate);
+			mPosGroup[2].setValueShow(servoInfo.posZ * mPosRate);
 		}
 		mPosSlider.setValueShow(0f);
 	}
@@ -1090,10 +1087,10 @@ public class Robot3D : PublicNode
 		ProjectInfo curProjectInfo = BLEHandler.getCurProjectInfo();
 		if (servoIDs.Count == 1)
 		{
-			ProjectInfo.ServoInfo servoByServoID = curProjectInfo.getServoByServoID(servoIDs[0]);
-			mRotGroup[0].setValueShow(servoByServoID.rotationX);
-			mRotGroup[1].setValueShow(servoByServoID.rotationY);
-			mRotGroup[2].setValueShow(servoByServoID.rotationZ);
+			ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(servoIDs[0]);
+			mRotGroup[0].setValueShow(servoInfo.rotationX);
+			mRotGroup[1].setValueShow(servoInfo.rotationY);
+			mRotGroup[2].setValueShow(servoInfo.rotationZ);
 		}
 		else if (servoIDs.Count == 0)
 		{
@@ -1103,22 +1100,22 @@ public class Robot3D : PublicNode
 		}
 		else
 		{
-			ProjectInfo.ServoInfo servoByServoID = curProjectInfo.getServoByServoID(servoIDs[servoIDs.Count - 1]);
-			mRotGroup[0].setValueShow(servoByServoID.rotationX);
-			mRotGroup[1].setValueShow(servoByServoID.rotationY);
-			mRotGroup[2].setValueShow(servoByServoID.rotationZ);
+			ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(servoIDs[servoIDs.Count - 1]);
+			mRotGroup[0].setValueShow(servoInfo.rotationX);
+			mRotGroup[1].setValueShow(servoInfo.rotationY);
+			mRotGroup[2].setValueShow(servoInfo.rotationZ);
 		}
 	}
 
 	private string getServoParentName(int servoID)
 	{
-		int num = servoID - 1;
-		if (num % 16 == 0)
+		int prevServoID = servoID - 1;
+		if (prevServoID % 16 == 0)
 		{
-			int num2 = servoID / 16;
-			return "Line" + num2;
+			int line = servoID / 16;
+			return "Line" + line;
 		}
-		return ProjectInfo.getServoNameByServoID(num);
+		return ProjectInfo.getServoNameByServoID(prevServoID);
 	}
 
 	private void setDropDownColor(Dropdown dd)
@@ -1127,21 +1124,21 @@ public class Robot3D : PublicNode
 		{
 			return;
 		}
-		Transform transform = dd.transform.Find("Dropdown List/Viewport/Content");
-		if (transform != null)
+		Transform content = dd.transform.Find("Dropdown List/Viewport/Content");
+		if (content != null)
 		{
-			for (int i = 0; i < transform.childCount; i++)
+			for (int i = 0; i < content.childCount; i++)
 			{
-				string name = transform.GetChild(i).name;
-				if (name[name.Length - 4] == '#')
+				string itemName = content.GetChild(i).name;
+				if (itemName[itemName.Length - 4] == '#')
 				{
-					int num = int.Parse(name[name.Length - 3].ToString());
-					transform.GetChild(i).Find("Item Label").GetComponent<Text>().color = ProjectInfo.gLineColors[num - 1];
+					int line = int.Parse(itemName[itemName.Length - 3].ToString());
+					content.GetChild(i).Find("Item Label").GetComponent<Text>().color = ProjectInfo.gLineColors[line - 1];
 				}
-				else if (name[name.Length - 2] == '_')
+				else if (itemName[itemName.Length - 2] == '_')
 				{
-					int num2 = int.Parse(name[name.Length - 1].ToString());
-					transform.GetChild(i).Find("Item Label").GetComponent<Text>().color = ProjectInfo.gLineColors[num2 - 1];
+					int line = int.Parse(itemName[itemName.Length - 1].ToString());
+					content.GetChild(i).Find("Item Label").GetComponent<Text>().color = ProjectInfo.gLineColors[line - 1];
 				}
 			}
 		}
@@ -1190,54 +1187,54 @@ public class Robot3D : PublicNode
 			return;
 		}
 		List<Vector3> touchesPos = getTouchesPos();
-		Vector3 b = Vector3.zero;
+		Vector3 delta = Vector3.zero;
 		if (touchesPos.Count == 1 && mStartPoses.Count == 1)
 		{
-			b = touchesPos[0] - mStartPoses[0];
+			delta = touchesPos[0] - mStartPoses[0];
 			mStartPoses[0] = touchesPos[0];
 		}
 		if (mTouchServoObj == null)
 		{
-			Vector3 vector = new Vector3(b.y, 0f - b.x, 0f) * mRotateSpeed;
-			base.transform.Rotate(vector);
+			Vector3 rotation = new Vector3(delta.y, -delta.x, 0f) * mRotateSpeed;
+			transform.Rotate(rotation);
 		}
 	}
 
 	private void resetPosAndRangeAndScale()
 	{
-		Vector3 localPosition = base.transform.localPosition;
-		Vector3 localScale = base.transform.localScale;
+		Vector3 localPosition = transform.localPosition;
+		Vector3 localScale = transform.localScale;
 		localPosition.x = 0f;
 		localPosition.y = 0f;
 		localPosition.z = 30f;
 		localScale.x = 1f;
 		localScale.y = 1f;
 		localScale.z = 1f;
-		base.transform.localPosition = localPosition;
-		base.transform.localScale = localScale;
+		transform.localPosition = localPosition;
+		transform.localScale = localScale;
 		Vector3 localEulerAngles = new Vector3(250f, 0f, 45f);
-		base.transform.transform.localEulerAngles = localEulerAngles;
+		transform.localEulerAngles = localEulerAngles;
 	}
 
 	private void scalePlan()
 	{
 		List<Vector3> touchesPos = getTouchesPos();
-		float num = Vector3.Distance(mStartPoses[0], mStartPoses[1]);
-		float num2 = Vector3.Distance(touchesPos[0], touchesPos[1]);
-		float num3 = 600f;
-		float num4 = (num2 - num) / num3;
-		num4 = mStartScale + num4;
-		num4 = Mathf.Max(0.2f, num4);
-		base.transform.localScale = new Vector3(num4, num4, num4);
+		float startDistance = Vector3.Distance(mStartPoses[0], mStartPoses[1]);
+		float distance = Vector3.Distance(touchesPos[0], touchesPos[1]);
+		float scaleRate = 600f;
+		float scale = (distance - startDistance) / scaleRate;
+		scale = mStartScale + scale;
+		scale = Mathf.Max(0.2f, scale);
+		transform.localScale = new Vector3(scale, scale, scale);
 	}
 
 	private void movePlan()
 	{
 		List<Vector3> touchesPos = getTouchesPos();
-		Vector3 vector = (mStartPoses[0] + mStartPoses[1]) / 2f;
-		Vector3 vector2 = (touchesPos[0] + touchesPos[1]) / 2f;
-		Vector3 localPosition = mRobotStartPoses + (vector2 - vector) * 0.05f;
-		base.transform.localPosition = localPosition;
+		Vector3 startCenter = (mStartPoses[0] + mStartPoses[1]) / 2f;
+		Vector3 center = (touchesPos[0] + touchesPos[1]) / 2f;
+		Vector3 localPosition = mRobotStartPoses + (center - startCenter) * 0.05f;
+		transform.localPosition = localPosition;
 	}
 
 	private int getTouchNum()
@@ -1245,21 +1242,21 @@ public class Robot3D : PublicNode
 		return Input.touches.Length;
 	}
 
-	private bool isTouchBegan(int num)
+	private bool isTouchBegan(int touchNum)
 	{
-		return Input.touches[num - 1].phase == TouchPhase.Began;
+		return Input.touches[touchNum - 1].phase == TouchPhase.Began;
 	}
 
 	private List<Vector3> getTouchesPos()
 	{
-		List<Vector3> list = new List<Vector3>();
+		List<Vector3> posList = new List<Vector3>();
 		int touchNum = getTouchNum();
 		for (int i = 0; i < touchNum; i++)
 		{
-			Vector3 item = Input.touches[i].position;
-			list.Add(item);
+			Vector3 pos = Input.touches[i].position;
+			posList.Add(pos);
 		}
-		return list;
+		return posList;
 	}
 
 	private void doubleClick()
@@ -1279,8 +1276,8 @@ public class Robot3D : PublicNode
 					mTouchMode = TouchModle.None;
 				}
 				mStartPoses = getTouchesPos();
-				mRobotStartPoses = base.transform.localPosition;
-				Vector3 localScale = base.transform.localScale;
+				mRobotStartPoses = transform.localPosition;
+				Vector3 localScale = transform.localScale;
 				mStartScale = localScale.x;
 				if (checkPosIsInRect(mStartPoses[mStartPoses.Count - 1]))
 				{
@@ -1336,31 +1333,31 @@ public class Robot3D : PublicNode
 	private bool checkPosIsInRect(Vector3 pos)
 	{
 		float width = Screen.width;
-		float num = width / 1280f;
+		float rate = width / 1280f;
 		if (mAddView != null && mAddView.gameObject.activeSelf)
 		{
 			return false;
 		}
-		if (pos.x > 890f * num)
+		if (pos.x > 890f * rate)
 		{
 			return false;
 		}
-		if (pos.y > (float)Screen.height - 120f * num)
+		if (pos.y > Screen.height - 120f * rate)
 		{
 			return false;
 		}
-		if (pos.x < 230f * num && pos.y > (float)Screen.height - 180f * num)
+		if (pos.x < 230f * rate && pos.y > Screen.height - 180f * rate)
 		{
 			return false;
 		}
 		if (isEditMacroOrAction())
 		{
-			if (pos.y < 160f * num)
+			if (pos.y < 160f * rate)
 			{
 				return false;
 			}
 		}
-		else if (pos.y < 100f * num)
+		else if (pos.y < 100f * rate)
 		{
 			return false;
 		}
@@ -1379,29 +1376,29 @@ public class Robot3D : PublicNode
 	private GameObject getTouchServoObject(Vector3 pos)
 	{
 		Ray ray = GetComponentInParent<Camera>().ScreenPointToRay(pos);
-		RaycastHit[] array = Physics.RaycastAll(ray.origin, ray.direction);
+		RaycastHit[] hits = Physics.RaycastAll(ray.origin, ray.direction);
 		Debug.DrawRay(ray.origin, ray.direction);
-		GameObject gameObject = null;
-		for (int i = 0; i < array.Length; i++)
+		GameObject touchObj = null;
+		for (int i = 0; i < hits.Length; i++)
 		{
-			GameObject gameObject2 = array[i].collider.gameObject;
-			if (gameObject2.CompareTag("MaterialEmpty") || gameObject2.CompareTag("MaterialColorful"))
+			GameObject hitObj = hits[i].collider.gameObject;
+			if (hitObj.CompareTag("MaterialEmpty") || hitObj.CompareTag("MaterialColorful"))
 			{
-				gameObject = gameObject2;
+				touchObj = hitObj;
 				break;
 			}
 		}
-		if (gameObject != null)
+		if (touchObj != null)
 		{
-			if (gameObject.name == "out")
+			if (touchObj.name == "out")
 			{
-				gameObject = gameObject.transform.parent.parent.gameObject;
+				touchObj = touchObj.transform.parent.parent.gameObject;
 			}
 			else
 			{
-				gameObject = gameObject.transform.parent.gameObject;
+				touchObj = touchObj.transform.parent.gameObject;
 			}
-			return gameObject;
+			return touchObj;
 		}
 		return null;
 	}
@@ -1415,12 +1412,12 @@ public class Robot3D : PublicNode
 		GameObject result = null;
 		for (int i = 0; i < parent.transform.childCount; i++)
 		{
-			GameObject gameObject = parent.transform.GetChild(i).gameObject;
-			if (gameObject.name == childName)
+			GameObject child = parent.transform.GetChild(i).gameObject;
+			if (child.name == childName)
 			{
-				return gameObject;
+				return child;
 			}
-			result = FindHideChildGameObject(gameObject, childName);
+			result = FindHideChildGameObject(child, childName);
 			if (result != null)
 			{
 				break;
@@ -1431,9 +1428,9 @@ public class Robot3D : PublicNode
 
 	public void updateServoAngle(int line, int index, float angle)
 	{
-		string servoNameByServoID = ProjectInfo.getServoNameByServoID(line * 16 + index);
-		GameObject gameObject = GameObject.Find(servoNameByServoID);
-		gameObject.GetComponent<ServoItem>().setServoAngle(angle);
+		string servoName = ProjectInfo.getServoNameByServoID(line * 16 + index);
+		GameObject servoObj = GameObject.Find(servoName);
+		servoObj.GetComponent<ServoItem>().setServoAngle(angle);
 	}
 
 	private bool isEditServo()
@@ -1445,72 +1442,70 @@ public class Robot3D : PublicNode
 	{
 		if (mPlan == null)
 		{
-			mPlan = base.transform.Find("ServoNode");
+			mPlan = transform.Find("ServoNode");
 		}
 		ProjectInfo curProjectInfo = BLEHandler.getCurProjectInfo();
-		List<GameObject> list = new List<GameObject>();
-		List<int> list2 = null;
-		list2 = ((!isEditServo()) ? curProjectInfo.getAllServoIDs() : curProjectInfo.displayServoIDs);
+		List<GameObject> servoObjs = new List<GameObject>();
+		List<int> servoIDs = !isEditServo() ? curProjectInfo.getAllServoIDs() : curProjectInfo.displayServoIDs;
 		List<int> allServoIDs = mServoPool.getAllServoIDs();
-		for (int i = 0; i < list2.Count; i++)
+		for (int i = 0; i < servoIDs.Count; i++)
 		{
-			ProjectInfo.ServoInfo servoByServoID = curProjectInfo.getServoByServoID(list2[i]);
-			int servoID = servoByServoID.servoID;
-			bool flag = allServoIDs.Contains(servoID);
-			if (flag)
+			ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(servoIDs[i]);
+			int servoID = servoInfo.servoID;
+			if (allServoIDs.Contains(servoID))
 			{
-				string servoNameByServoID = ProjectInfo.getServoNameByServoID(servoID);
-				GameObject gameObject = mServoPool.findObjectByName(servoNameByServoID);
-				if (gameObject != null)
+				string servoName = ProjectInfo.getServoNameByServoID(servoID);
+				GameObject servoObj = mServoPool.findObjectByName(servoName);
+				if (servoObj != null)
 				{
-					list.Add(gameObject);
+					servoObjs.Add(servoObj);
 				}
 			}
 			else
 			{
-				GameObject item = mServoPool.AddServo(servoID);
-				if (item != null)
+				GameObject newServoObj = mServoPool.AddServo(servoID);
+				if (newServoObj != null)
 				{
-					list.Add(item);
+					servoObjs.Add(newServoObj);
 				}
 			}
 		}
-		for (int j = 0; j < list2.Count; j++)
+		for (int j = 0; j < servoIDs.Count; j++)
 		{
-			ProjectInfo.ServoInfo servoByServoID2 = curProjectInfo.getServoByServoID(list2[j]);
-			GameObject gameObject2 = list[j];
-			if (servoByServoID2.ParentInUnity.Length <= 0)
+			ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(servoIDs[j]);
+			GameObject servoObj = servoObjs[j];
+			if (servoInfo.ParentInUnity.Length <= 0)
 			{
 				continue;
 			}
-			GameObject gameObject3 = GameObject.Find(servoByServoID2.ParentInUnity);
-			if (gameObject3 == null)
+			GameObject parentObj = GameObject.Find(servoInfo.ParentInUnity);
+			if (parentObj == null)
 			{
 				Debug.Log("!!!!!!!!!!!Robot3D本地读写信息出错，找不到父级节点");
 				continue;
 			}
-			if (gameObject3.name == "ServoNode")
+			if (parentObj.name == "ServoNode")
 			{
-				gameObject2.transform.SetParent(gameObject3.transform);
+				servoObj.transform.SetParent(parentObj.transform);
 				continue;
 			}
-			GameObject gameObject4 = gameObject3.transform.Find("Axis/ChildNode").gameObject;
-			gameObject2.transform.SetParent(gameObject4.transform);
+			GameObject childNode = parentObj.transform.Find("Axis/ChildNode").gameObject;
+			servoObj.transform.SetParent(childNode.transform);
 		}
-		for (int k = 0; k < list2.Count; k++)
+		for (int k = 0; k < servoIDs.Count; k++)
 		{
-			ProjectInfo.ServoInfo servoByServoID3 = curProjectInfo.getServoByServoID(list2[k]);
-			GameObject gameObject5 = list[k];
-			ServoItem component = gameObject5.GetComponent<ServoItem>();
-			bool onLine = BLEHandler.getCurProjectInfo().isServoOnLine(servoByServoID3.servoID);
-			component.setOnLine(onLine);
-			int angle = servoByServoID3.angle;
-			component.setServoAngle(angle);
-			Vector3 localPosition = new Vector3(servoByServoID3.posX, servoByServoID3.posY, servoByServoID3.posZ);
-			gameObject5.transform.localPosition = localPosition;
-			gameObject5.transform.localScale = new Vector3(mServoScale, mServoScale, mServoScale);
-			Vector3 localEulerAngles = new Vector3(servoByServoID3.rotationX, servoByServoID3.rotationY, servoByServoID3.rotationZ);
-			gameObject5.transform.localEulerAngles = localEulerAngles;
+			ProjectInfo.ServoInfo servoInfo = curProjectInfo.getServoByServoID(servoIDs[k]);
+			GameObject servoObj = servoObjs[k];
+			ServoItem servoItem = servoObj.GetComponent<ServoItem>();
+			bool onLine = BLEHandler.getCurProjectInfo().isServoOnLine(servoInfo.servoID);
+			servoItem.setOnLine(onLine);
+			int angle = servoInfo.angle;
+			servoItem.setServoAngle(angle);
+			Vector3 localPosition = new Vector3(servoInfo.posX, servoInfo.posY, servoInfo.posZ);
+			servoObj.transform.localPosition = localPosition;
+			servoObj.transform.localScale = new Vector3(mServoScale, mServoScale, mServoScale);
+			Vector3 localEulerAngles = new Vector3(servoInfo.rotationX, servoInfo.rotationY, servoInfo.rotationZ);
+			servoObj.transform.localEulerAngles = localEulerAngles;
 		}
 	}
 
@@ -1521,29 +1516,29 @@ public class Robot3D : PublicNode
 			return;
 		}
 		ProjectInfo curProjectInfo = BLEHandler.getCurProjectInfo();
-		ArrayList arrayList = new ArrayList();
-		int num = 100;
+		ArrayList moves = new ArrayList();
+		int useTime = 100;
 		if (!bSliderValue)
 		{
-			num = curProjectInfo.getServoSpeed();
+			useTime = curProjectInfo.getServoSpeed();
 		}
 		for (int i = 0; i < BLEHandler.getCurProjectInfo().servos.Count; i++)
 		{
 			ProjectInfo.ServoInfo servoInfo = BLEHandler.getCurProjectInfo().servos[i];
 			ProjectInfo.ServoMove servoMove = new ProjectInfo.ServoMove();
 			servoMove.servoID = servoInfo.servoID;
-			int num2 = servoInfo.angle;
+			int angle = servoInfo.angle;
 			if (isEditMacroOrAction())
 			{
-				num2 = ProjectInfo.getCurrectAngle(servoInfo, servoInfo.angle, servoInfo.angleCorrection);
+				angle = ProjectInfo.getCurrectAngle(servoInfo, servoInfo.angle, servoInfo.angleCorrection);
 			}
-			servoMove.angle = ProjectInfo.getSendDataAngle(servoInfo.unitType, num2);
-			servoMove.useTime = num;
-			arrayList.Add(servoMove);
+			servoMove.angle = ProjectInfo.getSendDataAngle(servoInfo.unitType, angle);
+			servoMove.useTime = useTime;
+			moves.Add(servoMove);
 		}
-		if (arrayList.Count > 0)
+		if (moves.Count > 0)
 		{
-			BLESender.getInstance().ExecuteActionRequest(arrayList);
+			BLESender.getInstance().ExecuteActionRequest(moves);
 		}
 	}
 
@@ -1591,9 +1586,9 @@ public class Robot3D : PublicNode
 	public void setRealTime(bool realtime)
 	{
 		bRealTime = realtime;
-		if (base.gameObject.GetComponent<ServoAction.RunMacroAction>() != null)
+		if (gameObject.GetComponent<ServoAction.RunMacroAction>() != null)
 		{
-			base.gameObject.GetComponent<ServoAction.RunMacroAction>().bRealTime = realtime;
+			gameObject.GetComponent<ServoAction.RunMacroAction>().bRealTime = realtime;
 		}
 		if (bRealTime)
 		{
@@ -1603,9 +1598,9 @@ public class Robot3D : PublicNode
 
 	public void selectServoByOther(int[] ops)
 	{
-		int num = ops[0];
-		int num2 = ops[1];
-		int servoID = num * 16 + num2;
+		int line = ops[0];
+		int index = ops[1];
+		int servoID = line * 16 + index;
 		selectServo(servoID, true);
 	}
 
@@ -1627,14 +1622,14 @@ public class Robot3D : PublicNode
 		List<GameObject> allServo = mServoPool.getAllServo();
 		for (int i = 0; i < allServo.Count; i++)
 		{
-			ServoItem component = allServo[i].GetComponent<ServoItem>();
-			if (servoIDs.Contains(component.getServoID()))
+			ServoItem servoItem = allServo[i].GetComponent<ServoItem>();
+			if (servoIDs.Contains(servoItem.getServoID()))
 			{
-				component.setBeInAction(true);
+				servoItem.setBeInAction(true);
 			}
 			else
 			{
-				component.setBeInAction(false);
+				servoItem.setBeInAction(false);
 			}
 		}
 	}
