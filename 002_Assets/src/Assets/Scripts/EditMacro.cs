@@ -65,7 +65,7 @@ public class EditMacro : PublicNode {
 
     private Button mBtn_tongbu;
 
-    private Transform ParentNodet_EditMacros;
+    private Transform ParentNode_EditMacros;
     private Object[] prefabTypes_EditMacros = new Object[3];
     private Object prefab_EditMacros;
     private delegate void InputFieldListener(string arg0);
@@ -320,7 +320,7 @@ public class EditMacro : PublicNode {
                         mitem.type = (int)mActionInfo.Type;
                         mitem.scale = 100;
                         mitem.count = 1;
-                        if ((int)mActionInfo.Type == 0)
+                        if (mActionInfo.Type == StructActionInfo.ActionType.Action)
                         {
                             mitem.codeID = mActionInfo.ID;
                         }
@@ -338,9 +338,9 @@ public class EditMacro : PublicNode {
                         ScrollViewAddNewOBJ_EditMacros(mActionInfo);
 
                         mSelectMacroItem = null;
-                        if (ParentNodet_EditMacros.childCount > 0)
+                        if (ParentNode_EditMacros.childCount > 0)
                         {
-                            selectMacroItem(ParentNodet_EditMacros.GetChild(ParentNodet_EditMacros.childCount - 1), true);
+                            selectMacroItem(ParentNode_EditMacros.GetChild(ParentNode_EditMacros.childCount - 1), true);
                         }
                     }
 
@@ -410,7 +410,7 @@ public class EditMacro : PublicNode {
                                 if (count >= 0 && mRunMacroItemCount != count)
                                 {
                                     mRunMacroItemCount = count;
-                                    highLightMacroItem(ParentNodet_EditMacros.GetChild(count));
+                                    highLightMacroItem(ParentNode_EditMacros.GetChild(count));
                                     mSelectView.clearActionSelectIDs();
                                     if (mSelectMacroItem.GetComponent<MacroItem>().mType == 0)
                                     {
@@ -489,7 +489,7 @@ public class EditMacro : PublicNode {
                 BLESender.getInstance().QueryServoRequest(255);
                 BLEHandler.getInstance().setReceiveDataBackFunction((commondID) =>
                 {
-                    if (commondID == 20021)
+                    if (commondID == (int)ReceiveData.ReceiveType.AllServoInfo)
                     {
                         for (int i = 0; i < mPi.servos.Count; i++)
                         {
@@ -565,9 +565,9 @@ public class EditMacro : PublicNode {
 
         initDataListEdit();
 
-        _PublicInterface = base.GetComponent<PublicInterface>();
+        _PublicInterface = GetComponent<PublicInterface>();
 
-        Button[] Btns = base.gameObject.GetComponentsInChildren<Button>();
+        Button[] Btns = gameObject.GetComponentsInChildren<Button>();
         for (int i = 0; i < Btns.Length; i++)
         {
             if (Btns[i].name == "Btn_Back")
@@ -636,7 +636,7 @@ public class EditMacro : PublicNode {
             StructActionInfo si = new StructActionInfo();
             si.Type = (StructActionInfo.ActionType)mitem.type;
             si.Scale = mitem.scale;
-            if ((int)si.Type == 0)
+            if (si.Type == StructActionInfo.ActionType.Action)
             {
                 si.ID = mitem.codeID;
                 Project.ProjectInfo.ActionInfo ai = mPi.findActionByActionID(mitem.codeID);
@@ -806,18 +806,18 @@ public class EditMacro : PublicNode {
 
     void showMacroItem()
     {
-        _PublicInterface = base.GetComponent<PublicInterface>();
-        ParentNodet_EditMacros = Canvas_EditMacro.Find("Board/Scroll View/Viewport/Content");
-        for (int i = 0; i < ParentNodet_EditMacros.childCount; i++)
+        _PublicInterface = GetComponent<PublicInterface>();
+        ParentNode_EditMacros = Canvas_EditMacro.Find("Board/Scroll View/Viewport/Content");
+        for (int i = 0; i < ParentNode_EditMacros.childCount; i++)
         {
-            GameObject go = ParentNodet_EditMacros.GetChild(i).gameObject;
+            GameObject go = ParentNode_EditMacros.GetChild(i).gameObject;
             GameObject.Destroy(go);
         }
-        ParentNodet_EditMacros.DetachChildren();
+        ParentNode_EditMacros.DetachChildren();
 
-        Vector2 CC = ParentNodet_EditMacros.GetComponent<RectTransform>().sizeDelta;
+        Vector2 CC = ParentNode_EditMacros.GetComponent<RectTransform>().sizeDelta;
         CC.x = 30;
-        ParentNodet_EditMacros.GetComponent<RectTransform>().sizeDelta = CC;
+        ParentNode_EditMacros.GetComponent<RectTransform>().sizeDelta = CC;
 
         List<StructActionInfo> ScrollViewGameObjectListTEMP = new List<StructActionInfo>(ScrollViewGameObjectList_EditMacros);
 
@@ -866,13 +866,13 @@ public class EditMacro : PublicNode {
         mSelectMacroItem = null;
         showInfosByType(SelectItemType.SelectItemTypeNone);
 
-        if (ParentNodet_EditMacros.childCount > oldSelectIndex)
+        if (ParentNode_EditMacros.childCount > oldSelectIndex)
         {
-            selectMacroItem(ParentNodet_EditMacros.GetChild(oldSelectIndex), update);
+            selectMacroItem(ParentNode_EditMacros.GetChild(oldSelectIndex), update);
         }
-        else if (ParentNodet_EditMacros.childCount > 0)
+        else if (ParentNode_EditMacros.childCount > 0)
         {
-            selectMacroItem(ParentNodet_EditMacros.GetChild(0), update);
+            selectMacroItem(ParentNode_EditMacros.GetChild(0), update);
         }
         else
         {
@@ -920,15 +920,15 @@ public class EditMacro : PublicNode {
 
     public void ScrollViewAddNewOBJ_EditMacros(StructActionInfo info)
     {
-        Vector3 position = new Vector3(65 + ParentNodet_EditMacros.childCount * 110, 0, 0);
+        Vector3 position = new Vector3(65 + ParentNode_EditMacros.childCount * 110, 0, 0);
 
         prefab_EditMacros = prefabTypes_EditMacros[(int)info.Type];
-        GameObject NewObj = _PublicInterface.ScrollViewController(ParentNodet_EditMacros, new Vector2(110, 0), prefab_EditMacros, position);
+        GameObject NewObj = _PublicInterface.ScrollViewController(ParentNode_EditMacros, new Vector2(110, 0), prefab_EditMacros, position);
 
         NewObj.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
 
         initMacroItemInfo(NewObj, info);
-        NewObj.GetComponent<MacroItem>().mChildIndex = ParentNodet_EditMacros.childCount - 1;
+        NewObj.GetComponent<MacroItem>().mChildIndex = ParentNode_EditMacros.childCount - 1;
         NewObj.GetComponent<Button>().onClick.AddListener(() => {
             if (mRobot.GetComponent<RunMacroAction>().isRunning())
             {
@@ -948,7 +948,7 @@ public class EditMacro : PublicNode {
             mMoveItemIndex = getMacroItemIndex(mMoveMacroItem);
             Vector3 v3 = mMoveMacroItem.GetComponent<RectTransform>().anchoredPosition3D;
             mMoveMacroItem.transform.SetParent(null);
-            mMoveMacroItem.transform.SetParent(ParentNodet_EditMacros);
+            mMoveMacroItem.transform.SetParent(ParentNode_EditMacros);
             mMoveMacroItem.GetComponent<RectTransform>().anchoredPosition3D = v3;
             mMoveMacroItem.GetComponent<RectTransform>().sizeDelta = new Vector2(120, 120);
         };
@@ -971,13 +971,13 @@ public class EditMacro : PublicNode {
             }
         };
         NewObj.GetComponent<MacroItem>().mMaxMinSideBack = (side, len) => {
-            Vector3 underV3 = ParentNodet_EditMacros.GetComponent<RectTransform>().anchoredPosition3D;
+            Vector3 underV3 = ParentNode_EditMacros.GetComponent<RectTransform>().anchoredPosition3D;
             GameObject scv = Canvas_EditMacro.Find("Board/Scroll View").gameObject;
             Vector2 min1 = scv.GetComponent<RectTransform>().offsetMin;
             Vector2 max1 = scv.GetComponent<RectTransform>().offsetMax;
             float WW = 1280 + max1.x - min1.x;
 
-            Vector2 v2 = ParentNodet_EditMacros.GetComponent<RectTransform>().sizeDelta;
+            Vector2 v2 = ParentNode_EditMacros.GetComponent<RectTransform>().sizeDelta;
             float xx = 0;
             if (side < 0)
             {
@@ -1001,7 +1001,7 @@ public class EditMacro : PublicNode {
             Vector3 v3 = mMoveMacroItem.GetComponent<RectTransform>().anchoredPosition3D;
             v3.x = v3.x - xx;
             mMoveMacroItem.GetComponent<RectTransform>().anchoredPosition3D = v3;
-            ParentNodet_EditMacros.GetComponent<RectTransform>().anchoredPosition3D = underV3;
+            ParentNode_EditMacros.GetComponent<RectTransform>().anchoredPosition3D = underV3;
         };
     }
 
@@ -1023,18 +1023,18 @@ public class EditMacro : PublicNode {
     {
         List<GameObject> gos = new List<GameObject>();
 
-        while (ParentNodet_EditMacros.childCount > 0)
+        while (ParentNode_EditMacros.childCount > 0)
         {
-            GameObject go = ParentNodet_EditMacros.GetChild(0).gameObject;
+            GameObject go = ParentNode_EditMacros.GetChild(0).gameObject;
             gos.Add(go);
-            ParentNodet_EditMacros.GetChild(0).SetParent(null);
+            ParentNode_EditMacros.GetChild(0).SetParent(null);
         }
         mMi.items.Clear();
 
         for (int i = 0; i < gos.Count; i++)
         {
             int ii = getItemIndexInArrayByChildIndex(gos, i);
-            gos[ii].transform.SetParent(ParentNodet_EditMacros);
+            gos[ii].transform.SetParent(ParentNode_EditMacros);
 
             Project.ProjectInfo.MacroItem mitem = new Project.ProjectInfo.MacroItem();
             mitem.type = gos[ii].GetComponent<MacroItem>().mType;
@@ -1060,9 +1060,9 @@ public class EditMacro : PublicNode {
             {
                 mMoveMacroItem.GetComponent<MacroItem>().mChildIndex = index;
                 int j = 0;
-                for (int i = 0; i < ParentNodet_EditMacros.childCount; i++)
+                for (int i = 0; i < ParentNode_EditMacros.childCount; i++)
                 {
-                    Transform tran = ParentNodet_EditMacros.GetChild(i);
+                    Transform tran = ParentNode_EditMacros.GetChild(i);
                     if (tran.gameObject == mMoveMacroItem)
                     {
                         continue;
@@ -1083,7 +1083,7 @@ public class EditMacro : PublicNode {
     int getMacroItemIndex(GameObject item)
     {
         Vector3 v3 = item.GetComponent<RectTransform>().anchoredPosition3D;
-        int index = Mathf.Min((int)v3.x / 110, ParentNodet_EditMacros.childCount - 1);
+        int index = Mathf.Min((int)v3.x / 110, ParentNode_EditMacros.childCount - 1);
         index = Mathf.Max(index, 0);
         return index;
     }
@@ -1246,7 +1246,7 @@ public class EditMacro : PublicNode {
 
     private void UpdateScrollView_DefaultActions(StructActionInfo[] T, StructActionInfo.ActionType type)
     {
-        _PublicInterface = base.GetComponent<PublicInterface>();
+        _PublicInterface = GetComponent<PublicInterface>();
 
         string prefabName = "Action";
         prefabName = type == StructActionInfo.ActionType.ChildMacro ? "zijuji" : prefabName;
@@ -1287,7 +1287,7 @@ public class EditMacro : PublicNode {
         Debug.Log("新元素位置 1：" + position.x + ", " + position.y);
         GameObject NewObj = _PublicInterface.ScrollViewController(ParentNode_DefaultActions, new Vector2(0, 78), prefab_DefaultActions, position);
 
-        Debug.Log(NewObj.name + "新元素位置 2：" + ((RectTransform)NewObj.GetComponent<RectTransform>()).position.x + ", " + ((RectTransform)NewObj.GetComponent<RectTransform>()).position.y);
+        Debug.Log(NewObj.name + "新元素位置 2：" + NewObj.GetComponent<RectTransform>().position.x + ", " + NewObj.GetComponent<RectTransform>().position.y);
         NewObj.transform.Find("Time").GetComponent<Text>().text = actioninfo.CastTime.ToString();
         NewObj.transform.Find("Text").GetComponent<Text>().text = actioninfo.Name;
 
@@ -1343,7 +1343,7 @@ public class EditMacro : PublicNode {
             mActionInfo = actioninfo;
 
         });
-        Debug.Log("新元素位置 3：" + ((RectTransform)NewObj.GetComponent<RectTransform>()).position.x + ", " + ((RectTransform)NewObj.GetComponent<RectTransform>()).position.y);
+        Debug.Log("新元素位置 3：" + NewObj.GetComponent<RectTransform>().position.x + ", " + NewObj.GetComponent<RectTransform>().position.y);
         ScrollViewGameObjectList_DefaultActions.Add(NewObj);
 
         if (NewActionInitInfoWindow)
@@ -1351,7 +1351,7 @@ public class EditMacro : PublicNode {
             NewActionInitInfoWindow = false;
             btn.onClick.Invoke();
         }
-        Debug.Log("新元素位置 4：" + ((RectTransform)NewObj.GetComponent<RectTransform>()).position.x + ", " + ((RectTransform)NewObj.GetComponent<RectTransform>()).position.y);
+        Debug.Log("新元素位置 4：" + NewObj.GetComponent<RectTransform>().position.x + ", " + NewObj.GetComponent<RectTransform>().position.y);
     }
 
     /*
@@ -1409,7 +1409,7 @@ public class EditMacro : PublicNode {
             }
             trans[i].gameObject.SetActive(i == (int)type);
         }
-        if ((int)type == 0)
+        if (type == SelectItemType.SelectItemTypeNone)
         {
             trans[1].gameObject.SetActive(true);
         }
@@ -1670,7 +1670,7 @@ public class EditMacro : PublicNode {
                 mMi.items.Add(smi);
 
                 UpdateScrollView_EditMacros();
-                selectMacroItem(ParentNodet_EditMacros.GetChild(ParentNodet_EditMacros.childCount - 1));
+                selectMacroItem(ParentNode_EditMacros.GetChild(ParentNode_EditMacros.childCount - 1));
                 UserData.getInstance().saveProjectInfo(mPi);
             }
         });
