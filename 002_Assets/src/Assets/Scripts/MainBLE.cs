@@ -33,14 +33,13 @@ public class MainBLE : MonoBehaviour
 
 
 
-        BLEHandler mBLEHandler = BLEHandler.getInstance();
+        BLEHandler.getInstance();
         //BLE接收计算电量
         BLEHandler.getInstance().setElectricQuantityBackFun(electricQuantityBack);
         //连接状态、蓝牙名称、蓝牙名称带-HC
         BLEHandler.getInstance().setConnectBackFunction(mConnectBack);
-        ArrayList array = UserData.getInstance().getAllProjectInfo();
-        ProjectInfo projectInfo = null;
-        projectInfo = UserData.getInstance().createNewProject();
+        UserData.getInstance().getAllProjectInfo();
+        ProjectInfo projectInfo = UserData.getInstance().createNewProject();
         UserData.getInstance().saveProjectInfo(projectInfo);
     }
 

@@ -722,7 +722,7 @@ public class ZhuanAnDang : PublicNode
         BLEScript.bOneByOne = false;
         Debug.Log ("开始发送：" + BLEScript.mSendOneByOneData.Count);
         BLEScript.getInstance().sendOneByOneList();
-        BLEHandler.getInstance().setReceiveDataBackFunction(receiveDataBack2);
+        BLEHandler.getInstance().setReceiveDataBackFunction(exportDataBack);
         Invoke("ExportTimeOut", 3.5f);
     }
 
@@ -748,7 +748,7 @@ public class ZhuanAnDang : PublicNode
             }));
         }
     }
-    private void receiveDataBack2(int command)
+    private void exportDataBack(int command)
     {
         CancelInvoke("ExportTimeOut");
         mResendDataCount = 0;

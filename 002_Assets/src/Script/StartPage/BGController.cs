@@ -24,7 +24,6 @@ public class BGController : MonoBehaviour
     {
         var tempAcc = Input.acceleration;
         var tempPos = mTransform.anchoredPosition;
-        var tempPos2 = mTransform.anchoredPosition;
 
         //填充数据
         xArr.Add(tempAcc.x);
@@ -46,13 +45,13 @@ public class BGController : MonoBehaviour
     /// <returns></returns>
     float getArrMiddleValue(List<float> arr)
     {
-        float i = 0;
+        float sum = 0;
         for (var j = 0; j < arr.Count; j++)
         {
-            i += arr[j];
+            sum += arr[j];
         }
-        i = i / arr.Count;
-        return i;
+        sum = sum / arr.Count;
+        return sum;
     }
     /// <summary>
     /// 设置最大最小值

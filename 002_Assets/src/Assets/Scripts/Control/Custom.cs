@@ -34,14 +34,14 @@ namespace MyCtrl
 		{
 			string prefabName = "Prefabs/Control/yuansu" + ((int)ri.type).ToString();
 			UnityEngine.Object obj = Resources.Load( prefabName);
-			GameObject rocketitem = UnityEngine.Object.Instantiate (obj)as GameObject;
-			rocketitem.transform.SetParent (this.transform);
+			GameObject rockerItem = UnityEngine.Object.Instantiate (obj)as GameObject;
+			rockerItem.transform.SetParent (this.transform);
 			
-			ControlItem ci = rocketitem.gameObject.GetComponent<ControlItem>();  
+			ControlItem ci = rockerItem.GetComponent<ControlItem>();  
 			ci.mRi = ri;
 			ci.mIsMove = false;
-			rocketitem.GetComponent<RectTransform> ().anchoredPosition3D = new Vector3 (ri.x, ri.y, 0);
-			rocketitem.GetComponent<RectTransform> ().localScale = Vector3.one * 1;
+			rockerItem.GetComponent<RectTransform> ().anchoredPosition3D = new Vector3 (ri.x, ri.y, 0);
+			rockerItem.GetComponent<RectTransform> ().localScale = Vector3.one;
 			ci.mPointerDown = (int index) => {
 					//编辑模式下没有处理
 					Debug.Log ("custom mControlType = " + mControlType + ";  HandleType.HandleTypeControl=" + HandleType.HandleTypeControl);
@@ -73,7 +73,7 @@ namespace MyCtrl
 				}
 			};
 
-			Button[] btns = rocketitem.GetComponentsInChildren<Button> ();
+			Button[] btns = rockerItem.GetComponentsInChildren<Button> ();
 			for (int i = 0; i < btns.Length; i++) {
 				int index = i;
 				btns [i].onClick.AddListener (()=>{
@@ -82,7 +82,7 @@ namespace MyCtrl
 						}
 					});
 			}
-			return rocketitem;
+			return rockerItem;
 		}
 	}
 }

@@ -112,7 +112,6 @@ public class RockerList : MonoBehaviour {
 	    Button[] array = RockerBoard.transform.Find("Board/Scroll View").GetComponentsInChildren<Button>();
 	    for (int i = 0; i < array.Length; i++)
 	    {
-	        string s = array[i].name;
 	        int index = i;
 	        array[i].onClick.AddListener(() =>
 	        {
@@ -138,8 +137,7 @@ public class RockerList : MonoBehaviour {
             //绘制选中框
             if (i == index)
             {
-                string s = array[i].name;
-                mSelectName = s;
+                mSelectName = array[i].name;
             }
             array[i].transform.Find("Image").gameObject.SetActive(index == i);
         }
@@ -189,8 +187,8 @@ public class RockerList : MonoBehaviour {
     private void UpdateScrollView()
     {
 		//销毁界面上的所有Statistics
-        Button[] Errors = ParentNode.GetComponentsInChildren<Button>();
-        foreach (var t in Errors)
+        Button[] items = ParentNode.GetComponentsInChildren<Button>();
+        foreach (var t in items)
         {
             Destroy(t.gameObject);
         }
@@ -233,9 +231,9 @@ public class RockerList : MonoBehaviour {
 	    GameObject highlight = NewObj.transform.Find("Selected").gameObject;
 
 	    EventTrigger trigger = NewObj.AddComponent<EventTrigger>();
-	    EventTrigger.Entry pointerDown = new EventTrigger.Entry();
-	    pointerDown.eventID = EventTriggerType.PointerClick;
-	    pointerDown.callback.AddListener((a) =>
+	    EventTrigger.Entry pointerClick = new EventTrigger.Entry();
+	    pointerClick.eventID = EventTriggerType.PointerClick;
+	    pointerClick.callback.AddListener((a) =>
 	    {
 			RuntimeInfos.GetInstance().RuntimeSundryInfos.Clear();
 			RuntimeInfos.GetInstance().RuntimeSundryInfos.ID = info.rockerID;
@@ -248,7 +246,7 @@ public class RockerList : MonoBehaviour {
 			    ScrollViewRockerNameList[count] = info;
 		    }
 		});
-	    trigger.triggers.Add(pointerDown);
+	    trigger.triggers.Add(pointerClick);
 
 	    ScrollViewRockerNameList.Add(info);
     }

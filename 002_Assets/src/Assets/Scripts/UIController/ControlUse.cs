@@ -586,7 +586,6 @@ public class ControlUse : PublicNode
 		GameObject scr = this.mMacro.transform.Find ("Board/Scroll View").gameObject;
 		GameObject content = this.mMacro.transform.Find ("Board/Scroll View/Viewport/Content").gameObject;
 		GameObject item = content.transform.GetChild(index).gameObject;
-		Vector2 itemV = item.GetComponent<RectTransform> ().anchoredPosition3D;
 		Vector2 itemVV = item.GetComponent<RectTransform> ().anchoredPosition;
 		Vector2 scrV = scr.GetComponent<RectTransform> ().sizeDelta;
 		float x = scrV.x / 2 -itemVV.x;

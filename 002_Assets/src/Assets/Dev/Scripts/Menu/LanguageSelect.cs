@@ -20,10 +20,10 @@ public class LanguageSelect : MonoBehaviour
     {
         CSV.CSVManger.GetInstance().LoadFile("Language/Language");
         int iCol = CSV.CSVManger.GetInstance().getColNum();
-        for (int index = iCol - 1, i = 0; i < index; ++i)
+        for (int i = 0; i < iCol - 1; ++i)
         {
-            String sNAme = CSV.CSVManger.GetInstance().GetString(1, i + 1);
-            setLanguageItem(mContent.transform.GetChild(i).gameObject, i, sNAme);
+            String sName = CSV.CSVManger.GetInstance().GetString(1, i + 1);
+            setLanguageItem(mContent.transform.GetChild(i).gameObject, i, sName);
         }
 
         //获取当前语言

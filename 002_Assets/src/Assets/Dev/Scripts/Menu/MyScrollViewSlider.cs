@@ -39,8 +39,7 @@ public class MyScrollViewSlider : MonoBehaviour
     public void initMoveSlider()
     {
         Vector2 size = GetComponent<RectTransform>().sizeDelta;
-        Vector2 sliderSize;
-        sliderSize = new Vector2();
+        Vector2 sliderSize = new Vector2();
         sliderSize.x = size.x * 0.78f;
         sliderSize.y = 40;
         mMoveSlider.GetComponent<RectTransform>().sizeDelta = sliderSize;

@@ -72,8 +72,8 @@ public class ControlAddMove : MonoBehaviour
             mTitle.text = mRi.mRockerName;
         }
 
-        Vector2 parentSize = base.transform.GetComponent<RectTransform>().sizeDelta;
-        Vector3 parentScale = base.transform.GetComponent<RectTransform>().localScale;
+        Vector2 parentSize = transform.GetComponent<RectTransform>().sizeDelta;
+        Vector3 parentScale = transform.GetComponent<RectTransform>().localScale;
 
         mScale = parentSize.x * parentScale.x / Screen.width;
     }
@@ -115,10 +115,10 @@ public class ControlAddMove : MonoBehaviour
 
     void initAddItems()
     {
-        Transform centent = mNewItemsNode.transform.Find("Board/Scroll View/Viewport/Content");
-        Transform parent = base.transform.Find("SelectYuansu/Btn_Close");
-        parent.GetComponent<Button>().onClick.RemoveAllListeners();
-        parent.GetComponent<Button>().onClick.AddListener(()=>
+        Transform content = mNewItemsNode.transform.Find("Board/Scroll View/Viewport/Content");
+        Transform btnClose = transform.Find("SelectYuansu/Btn_Close");
+        btnClose.GetComponent<Button>().onClick.RemoveAllListeners();
+        btnClose.GetComponent<Button>().onClick.AddListener(()=>
         {
             if (mSelectIndex>0)
             {
@@ -128,20 +128,20 @@ public class ControlAddMove : MonoBehaviour
             initAddItems();
         });
 
-        for (int i = 0;i < centent.childCount; i++)
+        for (int i = 0;i < content.childCount; i++)
         {
-            Button itemBtn = centent.GetChild(i).GetComponent<Button>();
+            Button itemBtn = content.GetChild(i).GetComponent<Button>();
             itemBtn.transform.Find("Image").gameObject.SetActive(false);
             int index = i;
             itemBtn.onClick.RemoveAllListeners();
             itemBtn.onClick.AddListener(()=>
             {
-                string name = centent.GetChild(index).name; 
+                string name = content.GetChild(index).name; 
                 if (mSelectIndex > 0)
                 {
-                    centent.Find("yuansu" + mSelectIndex.ToString()+"/Image").gameObject.SetActive(false);
+                    content.Find("yuansu" + mSelectIndex.ToString()+"/Image").gameObject.SetActive(false);
                 }
-                centent.GetChild(index).Find("Image").gameObject.SetActive(true);
+                content.GetChild(index).Find("Image").gameObject.SetActive(true);
                 mSelectIndex = int.Parse(name[name.Length-1].ToString()); 
 
             });
@@ -171,7 +171,7 @@ public class ControlAddMove : MonoBehaviour
         NewObj.transform.SetParent(mItems.transform);
         NewObj.GetComponent<RectTransform>().localScale = new Vector3(1,1,1);
 
-        ControlItem ci = NewObj.gameObject.GetComponent<ControlItem>();
+        ControlItem ci = NewObj.GetComponent<ControlItem>();
         ci.mRi = ri;
         ci.mIsMove = true;
         NewObj.transform.position = new Vector2(ri.x, ri.y);

@@ -19,7 +19,7 @@ public class ControlButton : MonoBehaviour
         EventTrigger trigger = GetComponent<EventTrigger>();
         if (trigger == null)
         {
-            trigger = base.gameObject.AddComponent<EventTrigger>();
+            trigger = gameObject.AddComponent<EventTrigger>();
         }
 
         EventTrigger.Entry entry = new EventTrigger.Entry();

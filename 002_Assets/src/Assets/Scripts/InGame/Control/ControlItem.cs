@@ -16,21 +16,21 @@ public class ControlItem : MonoBehaviour
 
     void Awake()
     {
-        mSelect = base.transform.Find("Select");
+        mSelect = transform.Find("Select");
         init();
     }
 
     void init()
     {
         Debug.Log("ControlItem:init");
-        ControlButton cb = base.gameObject.GetComponent<ControlButton>();
+        ControlButton cb = gameObject.GetComponent<ControlButton>();
         if (cb!=null)
         {
             initButton(cb,0);
         }
         else
         {
-            ControlButton[] cbs = base.gameObject.GetComponentsInChildren<ControlButton>();
+            ControlButton[] cbs = gameObject.GetComponentsInChildren<ControlButton>();
             for (int i = 0; i < cbs.Length; i++)
             {
                 initButton(cbs[i], i);

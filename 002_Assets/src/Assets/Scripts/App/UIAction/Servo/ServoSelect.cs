@@ -38,8 +38,8 @@ public class ServoSelect : MonoBehaviour
     public void initByServoID(int servoID)
     {
         mServoID = servoID;
-        int index = servoID / 16;
-        mImage.color = Project.ProjectInfo.gLineColors[index - 1]; ;
+        int line = servoID / 16;
+        mImage.color = Project.ProjectInfo.gLineColors[line - 1];
 
         Text text = transform.Find("Text").GetComponent<Text>();
         text.text = Project.ProjectInfo.getServoNameByServoID(servoID);

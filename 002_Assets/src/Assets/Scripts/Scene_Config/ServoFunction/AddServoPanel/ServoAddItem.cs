@@ -10,11 +10,11 @@ using UnityEngine.UI;
 
 public class ServoAddItem : MonoBehaviour
 {
-    public ServoAddItem.ServoState mServoState;
+    public ServoState mServoState;
 
     private int mServoID;
 
-    public enum ServoState : int
+    public enum ServoState
     {
         ServoStateNotSelect = 0,
         ServoStateHaveSelected = 1,
@@ -44,11 +44,11 @@ public class ServoAddItem : MonoBehaviour
         ProjectInfo curPi = BLEHandler.getCurProjectInfo();
 
         int servoID = line * 16 + index;
-        bool isshare = curPi.isDisplayServoIDsContainServoID(servoID);
-        if (isshare)
+        bool isDisplayed = curPi.isDisplayServoIDsContainServoID(servoID);
+        if (isDisplayed)
         {
-            ProjectInfo.ServoInfo autho = curPi.getServoByServoID(servoID);
-            if (autho != null)
+            ProjectInfo.ServoInfo servoInfo = curPi.getServoByServoID(servoID);
+            if (servoInfo != null)
             {
                 mServoState = ServoState.ServoStateHaveSelected;
                 setServoState(mServoState);
