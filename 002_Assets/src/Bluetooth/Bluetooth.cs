@@ -72,7 +72,7 @@ public class Bluetooth : MonoBehaviour
     {
         Debug.Log("连接回调  " + bConnected);
 
-        bool bNew = false;
+        bool bFound = false;
 
         Button[] bleArray = mParentNode.GetComponentsInChildren<Button>();
         for (int i = 0; i < bleArray.Length; ++i)
@@ -81,12 +81,12 @@ public class Bluetooth : MonoBehaviour
             {
                 bleArray[i].interactable = !bConnected;
 
-                bNew = true;
+                bFound = true;
             }
         }
 
 
-        if (!bNew && bConnected)
+        if (!bFound && bConnected)
         {
             BLEScript.BLEItem ble = new BLEScript.BLEItem();
             ble.name = name;
@@ -125,7 +125,7 @@ public class Bluetooth : MonoBehaviour
             if (bleArray[i].GetComponent<BLEBar>().uuid == item.uuid)
             {
                 float maxElectricQuantity = 1800;
-                float v = ((float)(item.ElectricQuantity - 6600)) / maxElectricQuantity;
+                float v = (item.ElectricQuantity - 6600) / maxElectricQuantity;
                 bleArray[i].transform.Find("Battery").GetComponent<Slider>().value = v * 100;
                 if (v * 100 < 20)
                 {
@@ -206,7 +206,7 @@ public class Bluetooth : MonoBehaviour
         NewObj.transform.Find("Battery/Background2").gameObject.SetActive(!bGreen);
         NewObj.transform.Find("Battery").GetComponent<Slider>().enabled = false;
 
-        var trigger = NewObj.AddComponent<EventTrigger>() as EventTrigger;
+        var trigger = NewObj.AddComponent<EventTrigger>();
         var entry = new EventTrigger.Entry();
         entry.callback.AddListener((a) =>
         {

@@ -65,7 +65,7 @@ public class ViewRect : MonoBehaviour
         for(int i=0;i<MaxRotPartCount;i++)
         {
             AllRotBtns[i] = BtnParent.transform.Find("BtnChangeAngle" + i).gameObject;
-            AllRotParts[i] = GameObject.Find("Part" + i).gameObject;
+            AllRotParts[i] = GameObject.Find("Part" + i);
         }
 
         BtnAdd.onClick.AddListener(AddRotPart);

@@ -110,7 +110,6 @@ namespace CSV
             if (str.Length == 0)
                 return;
 
-            int temp_cols = str.Length;
             int rows_i = 0;
 
             do

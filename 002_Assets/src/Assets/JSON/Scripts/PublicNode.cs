@@ -206,9 +206,9 @@ public class PublicNode : MonoBehaviour
 
 	public int getServoIDFromName(string name)
 	{
-		int id = int.Parse(name[1].ToString());
-		int id1 = int.Parse(name[3].ToString());
-		return id * 16 + id1;
+		int line = int.Parse(name[1].ToString());
+		int index = int.Parse(name[3].ToString());
+		return line * 16 + index;
 	}
 
 	public void syncActionToDevice(int actionID)

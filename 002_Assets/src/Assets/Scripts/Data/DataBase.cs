@@ -86,8 +86,6 @@ namespace JaltaVik
 
 						
 
-						string nodeName = sTemp.LocalName;
-
 						string Stream = sTemp.GetAttribute("Stream");
 						string Order = sTemp.GetAttribute("Order");
 
@@ -341,9 +339,8 @@ namespace JaltaVik
 		public static void SaveXmlToFile(ProjectInfo di){
 			string fileName = MyXML.UserDataXML.getFullPathByProjectID(di.projectID);
 		
-			string path = fileName;
-			if(File.Exists (path)) {
-				File.Delete (path);
+			if(File.Exists (fileName)) {
+				File.Delete (fileName);
 
 			}
 

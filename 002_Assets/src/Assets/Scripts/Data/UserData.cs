@@ -226,13 +226,13 @@ namespace Data.UserData
 			ArrayList pbis = getAllProjectBasicInfo();
 
 			string  str = string.Empty;
-			bool isNew = false;
+			bool isFound = false;
 			for(int i = 0; i < pbis.Count; i ++){
 
 				ProjectBasicInfo pbi = (ProjectBasicInfo)pbis[i];
 				if(projectBasic.projectID == pbi.projectID){
 					//更新projectbasic信息
-					isNew = true;
+					isFound = true;
 					str = str + pbi.projectID.ToString() + ",";
 				}else{
 					str = str + pbi.projectID.ToString() + ",";
@@ -240,7 +240,7 @@ namespace Data.UserData
 
 			}
 
-			if(!isNew){
+			if(!isFound){
 				str = str + projectBasic.projectID + ",";
 			}
 

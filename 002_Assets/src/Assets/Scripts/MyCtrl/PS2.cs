@@ -37,18 +37,18 @@ namespace MyCtrl
                                 new ItemInfos("BtnAction_L2", 64),   new ItemInfos("BtnAction_R2", 128),     new ItemInfos("BtnAction_L3", 1024),      new ItemInfos("BtnAction_R3", 2048),   new ItemInfos("1", 4096)};
             for (int i = 0; i < LCR.Length; i++)
             {
-                GameObject gameMG = transform.Find(LCR[i].objname).gameObject;
-                ControlItem cItem = gameMG.gameObject.GetComponent<ControlItem>();
+                GameObject itemObj = transform.Find(LCR[i].objname).gameObject;
+                ControlItem cItem = itemObj.GetComponent<ControlItem>();
                 cItem.mRi = null;
                 cItem.mIsMove = false;
 
-                int startID = i;
+                int itemIndex = i;
                 cItem.mPointerDown = (int index) => {
                     Debug.Log("ps2 mControlType = " + (int)mControlType + ";  HandleType.HandleTypeControl=" + (int)HandleType.HandleTypeControl);
                     Debug.Log("mPointerDown = " + (mPointerDown != null));
                     if (mControlType == PublicControl.HandleType.HandleTypeControl && mPointerDown != null)
                     {
-                        int keyID = getKeyID(LCR[startID].startID, index);
+                        int keyID = getKeyID(LCR[itemIndex].startID, index);
                         Debug.Log("执行钮按下 ID：" + keyID);
                         Project.ProjectInfo.JoystickButton joystickBtn = mPi.getJoystickButtonByButtonID(keyID);
                         mPointerDown(joystickBtn.pressDownID, keyID, 0);
@@ -57,7 +57,7 @@ namespace MyCtrl
                 cItem.mPointerLong = (int index) => {
                     if (mControlType == PublicControl.HandleType.HandleTypeControl && mPointerLong != null)
                     {
-                        int keyID = getKeyID(LCR[startID].startID, index);
+                        int keyID = getKeyID(LCR[itemIndex].startID, index);
                         Project.ProjectInfo.JoystickButton joystickBtn = mPi.getJoystickButtonByButtonID(keyID);
                         mPointerLong(joystickBtn.pressLongID);
                     }
@@ -65,13 +65,13 @@ namespace MyCtrl
                 cItem.mPointerUp = (int index) => {
                     if (mControlType == PublicControl.HandleType.HandleTypeControl && mPointerUp != null)
                     {
-                        int keyID = getKeyID(LCR[startID].startID, index);
+                        int keyID = getKeyID(LCR[itemIndex].startID, index);
                         Project.ProjectInfo.JoystickButton joystickBtn = mPi.getJoystickButtonByButtonID(keyID);
                         mPointerUp(joystickBtn.pressUpID);
                     }
                 };
 
-                Button[] children = gameMG.GetComponentsInChildren<Button>();
+                Button[] children = itemObj.GetComponentsInChildren<Button>();
                 for (int j = 0; j < children.Length; j++)
                 {
                     int index = j;
@@ -80,7 +80,7 @@ namespace MyCtrl
 
                         if (mControlType == PublicControl.HandleType.HandleTypeEdit && mEditClickBack != null)
                         {
-                            int keyID = getKeyID(LCR[startID].startID, index);
+                            int keyID = getKeyID(LCR[itemIndex].startID, index);
                             Debug.Log("编辑按钮ID：" + keyID);
                             mEditClickBack(keyID, 0);
                         }

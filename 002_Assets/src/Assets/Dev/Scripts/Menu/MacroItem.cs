@@ -97,7 +97,7 @@ public class MacroItem : MonoBehaviour
         Debug.Log("MacroItem:OnPointerDownDelegate called.");
         mPointerType = EventTriggerType.PointerDown;
         enableMove = false;
-        Vector3 pos = (Vector3) Input.touches[0].position;
+        Vector3 pos = Input.touches[0].position;
         Vector3 posInScreen = Camera.main.ScreenToWorldPoint(pos);
         mPrevPos.x = posInScreen.x;
         mPrevPos.y = posInScreen.y;
@@ -150,7 +150,7 @@ public class MacroItem : MonoBehaviour
     {
         if (mPointerType == EventTriggerType.PointerDown)
         {
-            Vector3 pos = (Vector3) Input.touches[0].position;
+            Vector3 pos = Input.touches[0].position;
             Vector3 posInScreen = Camera.main.ScreenToWorldPoint(pos);
             if (Math.Abs(mPrevPos.x - posInScreen.x) > 50)
             {
@@ -160,7 +160,7 @@ public class MacroItem : MonoBehaviour
         }
         else if (mPointerType == EventTriggerType.BeginDrag)
         {
-            Vector3 pos = (Vector3) Input.touches[0].position;
+            Vector3 pos = Input.touches[0].position;
             Vector3 posInScreen = Camera.main.ScreenToWorldPoint(pos);
             Vector3 pos2 = GetComponent<RectTransform>().anchoredPosition3D;
             float posX = posInScreen.x - mPrevPos.x;

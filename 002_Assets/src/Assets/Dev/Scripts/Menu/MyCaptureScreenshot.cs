@@ -130,8 +130,7 @@ namespace ScreenShot
 
         public void ProjectScreenShot(int projectID)
         {
-            Rect rect;
-            rect = new Rect();
+            Rect rect = new Rect();
             rect.position = new Vector2(0.0f, 0.0f);
             rect.size = new Vector2(275, 291);
             string pc = getProjectImagePath(projectID);
@@ -140,8 +139,7 @@ namespace ScreenShot
 
         public void MacroScreenShot(int projectID, int macroID)
         {
-            Rect rect;
-            rect = new Rect();
+            Rect rect = new Rect();
             rect.position = new Vector2(0.0f, 0.0f);
             rect.size = new Vector2(275, 291);
             string pathFile = getMacroImagePath(projectID, macroID);
@@ -150,8 +148,7 @@ namespace ScreenShot
 
         public void ActionScreenShot(int projectID, int actionID)
         {
-            Rect rect;
-            rect = new Rect();
+            Rect rect = new Rect();
             rect.position = new Vector2(0.0f, 0.0f);
             rect.size = new Vector2(275, 291);
 
@@ -184,8 +181,7 @@ namespace ScreenShot
 
         public static string getProjectPath(int projectID)
         {
-            string path = string.Empty;
-            path = Application.persistentDataPath;
+            string path = Application.persistentDataPath;
             string p = CreateFolder(path, "/ProjectID" + projectID);
             return p;
         }

@@ -21,14 +21,14 @@ public class Control_EventTriggers : MonoBehaviour {
     {
         public BtnEventInfos(EventTrigger obj)
         {
-            _tigger = obj;
+            _trigger = obj;
         }
-        private EventTrigger _tigger;
+        private EventTrigger _trigger;
         public EventTrigger et
         {
             get
             {
-                return _tigger;
+                return _trigger;
             }
         }
         int[] TargetMacroID = new int[3]{-1, -1, -1};

@@ -31,8 +31,8 @@ namespace ServoAction
         private bool bIsRunning;
         private float mRunTimeCounter = 0;//累计时间
         private float mRunUseTime = 0;//总用时
-        private int msecontd;//记录现在的毫秒
-        private int mmsec;//记录现在的秒
+        private int mLastSecond;//记录现在的秒
+        private int mLastMillisecond;//记录现在的毫秒
         public static bool mLongPressMark = false;
         //触发器：  如果是长按 mLongPressMark==true ;
 
@@ -129,18 +129,18 @@ namespace ServoAction
             int seconde = System.DateTime.Now.Second;
             int millisecond = System.DateTime.Now.Millisecond;
             int diffseconde = 0;
-            if (seconde < msecontd)
+            if (seconde < mLastSecond)
             {//爆表
-                diffseconde = 60 - msecontd + seconde;
+                diffseconde = 60 - mLastSecond + seconde;
             }
             else
             {
-                diffseconde = seconde - msecontd;
+                diffseconde = seconde - mLastSecond;
             }
-            if (diffseconde * 1000 + millisecond - mmsec >= 0 && diffseconde * 1000 + millisecond - mmsec < 100)
+            if (diffseconde * 1000 + millisecond - mLastMillisecond >= 0 && diffseconde * 1000 + millisecond - mLastMillisecond < 100)
             {
-                Debug.Log("出问题了...[" + runcounter + "]前秒=" + msecontd + ",前毫秒=" + mmsec + ";   现秒=" + seconde + ", 现毫秒=" + millisecond);
-                System.Threading.Thread.Sleep(100 - (diffseconde * 1000 + millisecond - mmsec));
+                Debug.Log("出问题了...[" + runcounter + "]前秒=" + mLastSecond + ",前毫秒=" + mLastMillisecond + ";   现秒=" + seconde + ", 现毫秒=" + millisecond);
+                System.Threading.Thread.Sleep(100 - (diffseconde * 1000 + millisecond - mLastMillisecond));
                 seconde = System.DateTime.Now.Second;
                 millisecond = System.DateTime.Now.Millisecond;
                 Debug.Log("继续执行..." + seconde + ",  " + millisecond);
@@ -151,8 +151,8 @@ namespace ServoAction
             int uitime = pi.getMacrolAllTime(mi);
             mRunUseTime = uitime / 1000F;
             Debug.Log("巨集总执行时间：" + uitime / 1000F);
-            msecontd = seconde;
-            mmsec = millisecond;
+            mLastSecond = seconde;
+            mLastMillisecond = millisecond;
         }
 
         public void runMacroForBack(ProjectInfo.MacroInfo mi, bool realTime, System.Action<int> back)
@@ -399,23 +399,23 @@ namespace ServoAction
 
                     ProjectInfo.ServoInfo sInfo = BLEHandler.getCurProjectInfo().getServoByServoID(src.servoID);
 
-                    ProjectInfo.ServoMove tag = mActionRunInfo.ai.moves.Find(delegate (ProjectInfo.ServoMove obj)
+                    ProjectInfo.ServoMove target = mActionRunInfo.ai.moves.Find(delegate (ProjectInfo.ServoMove obj)
                     {
                         return obj.servoID == src.servoID;
                     });
 
-                    int uTag = src.servoID / 16;
-                    int lTag = src.servoID % 16;
+                    int line = src.servoID / 16;
+                    int lineIndex = src.servoID % 16;
 
 
                     float comp = mActionTimeSpend * 1000F / src.useTime;
                     comp = Mathf.Min(1.0F, comp);
-                    float tagAngle = tag.angle;
-                    float difAngle = tagAngle - src.angle;
+                    float targetAngle = target.angle;
+                    float difAngle = targetAngle - src.angle;
                     float servoAngle = src.angle + difAngle * comp;
                     if (mRobot3D != null)
                     {
-                        mRobot3D.updateServoAngle(uTag, lTag, servoAngle);
+                        mRobot3D.updateServoAngle(line, lineIndex, servoAngle);
                     }
 
                     if (src.useTime > useTime)
@@ -424,7 +424,7 @@ namespace ServoAction
                     }
                     if (comp >= 1.0F)
                     {
-                        sInfo.angle = (int)(tagAngle);
+                        sInfo.angle = (int)(targetAngle);
                         compMoves.Add(src);
                     }
                     else

@@ -25,7 +25,7 @@ public class ServoObjectPool : MonoBehaviour {
     }
     public void cleanAllData() {
         mServoGroup.Clear();
-        Transform t = transform.Find("ServoNode").transform;
+        Transform t = transform.Find("ServoNode");
         for (int i = 0; i < t.childCount; i++) {
             // 这里暂时先不移除了，下面会移除  
             UnityEngine.Object.Destroy(t.GetChild(i).gameObject);
@@ -51,7 +51,7 @@ public class ServoObjectPool : MonoBehaviour {
             Debug.Log("ServoItem: 超出范围 " + line + ", " + index);
             return null;
         }
-        Transform tr = transform.Find("ServoNode").transform;
+        Transform tr = transform.Find("ServoNode");
         GameObject obj = Instantiate(ServoObj) as GameObject;
         obj.GetComponent<ServoItem>().setServoID(servoID);
 

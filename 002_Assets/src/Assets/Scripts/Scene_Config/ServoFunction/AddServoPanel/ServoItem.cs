@@ -54,7 +54,7 @@ public class ServoItem : MonoBehaviour
 
     public void setOnLine(bool onLine)
     {
-        Transform mator = transform.transform.Find("mator");
+        Transform mator = transform.Find("mator");
         MeshRenderer mr = mator.GetComponent<MeshRenderer>();
         Material[] materials = mr.materials;
 
@@ -75,7 +75,7 @@ public class ServoItem : MonoBehaviour
 
     public void setBeInAction(bool inAction)
     {
-        Transform mator = transform.transform.Find("mator");
+        Transform mator = transform.Find("mator");
         MeshRenderer mr = mator.GetComponent<MeshRenderer>();
         Material[] materials = mr.materials;
 
@@ -93,8 +93,6 @@ public class ServoItem : MonoBehaviour
     public void setBeSelected(bool isSelect)
     {
         bSelect = isSelect;
-
-        int line = mServoID / 16;
 
         Material selectedMaterial = null;
 

@@ -47,7 +47,7 @@ public class DuojiDisplay : PublicNode
 
                     mRobot3D.cleanAllSelectItem();
 
-                    GameObject cam3D = GameObject.Find("Cam3D").gameObject;
+                    GameObject cam3D = GameObject.Find("Cam3D");
                     Rect r = cam3D.GetComponent<Camera>().rect;
                     r.x = 0;
                     r.y = 0;
@@ -97,7 +97,7 @@ public class DuojiDisplay : PublicNode
         for(int i=0; i<Names.Length; i++)
         {
             int index = i;
-            Transform tObj = mServoSpeed.transform.Find(Names[i]).transform;
+            Transform tObj = mServoSpeed.transform.Find(Names[i]);
             ValueSlider slider = tObj.GetComponent<ValueSlider>();
             slider.setValue(values[i]);
             slider.setValueBack((value, bSlider) =>
@@ -122,13 +122,13 @@ public class DuojiDisplay : PublicNode
                 {
                     bSetting = true;
                     //解除菜单锁
-                    tObj = mServoSpeed.transform.Find(Names[mPi.userServoSpeed - 1]).transform;
+                    tObj = mServoSpeed.transform.Find(Names[mPi.userServoSpeed - 1]);
                     _ToggleComponent = tObj.Find("Toggle").GetComponent<Toggle>();
                     _ToggleComponent.isOn = false;
                     _ToggleComponent.enabled = true;
 
                     //替换指定菜单锁
-                    tObj = mServoSpeed.transform.Find(Names[index]).transform;
+                    tObj = mServoSpeed.transform.Find(Names[index]);
                     _ToggleComponent = tObj.Find("Toggle").GetComponent<Toggle>();
 
                     mPi.userServoSpeed = (index+1);
