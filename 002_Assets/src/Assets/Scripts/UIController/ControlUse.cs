@@ -440,12 +440,12 @@ public class ControlUse : PublicNode
 
 
 		string macroPrefabName = "Prefabs/Project/jujiSelect";
-		UnityEngine.Object obj2 = Resources.Load (macroPrefabName);
+		UnityEngine.Object macroPrefab = Resources.Load (macroPrefabName);
 		for (int i = 0; i < this.mPi.macroList.Count; i++) {
 			Project.ProjectInfo.MacroInfo mi = this.mPi.macroList[i];
 
 
-			GameObject item = UnityEngine.Object.Instantiate (obj2)as GameObject;
+			GameObject item = UnityEngine.Object.Instantiate (macroPrefab)as GameObject;
 			item.transform.Find("Btn_Macro/Name/Text").GetComponent<Text>().text = mi.name;
 
 			int x = mInitOffset + mItemW / 2 + (i + 1) * mItemW;
